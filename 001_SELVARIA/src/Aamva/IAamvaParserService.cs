@@ -1,0 +1,14 @@
+using System.ServiceModel;
+
+namespace Aamva
+{
+    [ServiceContract]
+    public interface IAamvaParserService
+    {
+        /// <summary>
+        /// Exposed over WCF; turns barcode text into a driver licence record.
+        /// </summary>
+        [OperationContract]
+        AamvaDriverLicense Parse(string text);
+    }
+}

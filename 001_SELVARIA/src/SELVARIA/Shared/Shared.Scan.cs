@@ -1,0 +1,8 @@
+namespace SELVARIA.Shared
+{
+    public sealed class Scan
+    {
+        public Card Card { get; set; }
+        public string SystemMessage { get; set; }
+    }
+}

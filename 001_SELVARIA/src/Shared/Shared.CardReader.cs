@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using SELVARIA.Shared;
+using SELVARIA.Shared.Cryptography;
+using SELVARIA.Shared.Utils;
+using Shared;
+
+namespace Shared
+{
+    public abstract class CardReaderBase : IDisposable
+    {
+        public delegate void LoadedEventHandler(ICardReaderResult data);
+
+        public abstract string ID { get; }
+        public abstract bool IsAvailable { get; }
+
+        public abstract void Dispose();
+
+        private LoadedEventHandler _loaded;
+        public virtual event LoadedEventHandler Loaded
+        {
+            add
+            {
+                LoadedEventHandler handler;
+                LoadedEventHandler prevHandler;
+
+                do
+                {
+                    prevHandler = _loaded;
+                    var newHandler = (LoadedEventHandler)Delegate.Combine(prevHandler, value);
+                    handler = Interlocked.CompareExchange(ref _loaded, newHandler, prevHandler);
+                } while (handler != prevHandler);
+            }
+            remove
+            {
+                LoadedEventHandler handler;
+                LoadedEventHandler prevHandler;
+
+                do
+                {
+                    prevHandler = _loaded;
+                    var newHandler = (LoadedEventHandler)Delegate.Remove(prevHandler, value);
+                    handler = Interlocked.CompareExchange(ref _loaded, newHandler, prevHandler);
+                } while (handler != prevHandler);
+            }
+        }
+
+        public virtual bool Enabled { get; set; }
+
+        protected Log Log
+        {
+            get { return Log.Instance; }
+        }
+
+        protected void FireLoaded(ICardReaderResult data)
+        {
+            _loaded(data);
+        }
+    }
+
+    public abstract class CardReader : CardReaderBase
+    {
+        private const int TIMEOUT = 500;
+
+        private readonly Timer _timer;
+
+        private static void TimerExpired(object instance)
+        {
+            var reader = (CardReader)instance;
+
+            if (reader._data.Length > 0)
+            {
+                var data = reader._data.ToString();
+                reader._data.Remove(0, reader._data.Length);
+
+                reader.FireLoaded(new CardReaderResult(data));
+            }
+        }
+
+        private readonly StringBuilder _data = new StringBuilder();
+
+        public CardReader()
+        {
+            _timer = new Timer(TimerExpired, this, Timeout.Infinite, Timeout.Infinite);
+        }
+
+        private void Restart()
+        {
+            _timer.Change(TIMEOUT, Timeout.Infinite);
+        }
+
+        protected void Read(string text)
+        {
+            if (Enabled)
+            {
+                _data.Append(text);
+                Restart();
+            }
+        }
+    }
+
+    public abstract class SerialReader : CardReader
+    {
+        public readonly string PortName;
+        public readonly SerialPortSettings PortSettings;
+
+        protected abstract bool IsOpen { get; }
+
+        protected abstract void Open(string portName, SerialPortSettings portSettings);
+
+        public static SerialPortInfo[] GetAvailablePorts()
+        {
+            return SerialPortInfo.GetSerialPortsInfo();
+        }
+
+        protected static bool IsOpened(SerialReader reader)
+        {
+            return reader != null && reader.IsOpen;
+        }
+
+        private static string[] GetAvailablePortNames()
+        {
+            return SerialPortInfo.GetPortNames();
+        }
+
+        private static bool IsPortExists(string portName)
+        {
+            if (portName == null)
+            {
+                return false;
+            }
+
+            return GetAvailablePortNames().Contains(portName);
+        }
+
+        #region CardReaderBase
+
+        public override string ID
+        {
+            get { return PortName; }
+        }
+
+        public override bool IsAvailable
+        {
+            get { return IsOpen; }
+        }
+
+        #endregion
+
+        public SerialReader(string portName, SerialPortSettings portSettings)
+        {
+            PortName = portName;
+            PortSettings = portSettings != null ? portSettings.Clone() : null;
+
+            if (IsPortExists(PortName))
+            {
+                Open(PortName, PortSettings);
+            }
+        }
+
+        protected void ProcessErrorReceive(params object[] info)
+        {
+            var sb = new System.Text.StringBuilder();
+
+            sb.Append("Serial port error received.");
+            if (info != null && info.Length > 0)
+            {
+                var data = info.Select(i => i.ToString()).ToArray();
+                sb.AppendFormat(" Info:{0}", String.Join(";", data));
+            }
+
+            Log.Error(sb.ToString());
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace Annotations
+{
+    [Serializable]
+    public class RectangleGraphic : ShapeGraphic
+    {
+        public RectangleGraphic()
+        {
+        }
+
+        public RectangleGraphic(Point graphicPosition) : this()
+        {
+            SetPosition(graphicPosition);
+        }
+
+        public RectangleGraphic(Point graphicPosition, Size graphicSize) : this(graphicPosition)
+        {
+            SetSize(graphicSize);
+            AutoSize = false;
+        }
+
+        public RectangleGraphic(Point graphicPosition, float Rotation) : this()
+        {
+            SetPosition(graphicPosition);
+            this.Rotation = Rotation;
+        }
+
+        public RectangleGraphic(Point graphicPosition, Size graphicSize, float Rotation) : this(graphicPosition, Rotation)
+        {
+            SetSize(graphicSize);
+            AutoSize = false;
+        }
+
+        /// <summary>
+        /// Filling happens before the outline so the border stays visible on top of the fill.
+        /// </summary>
+        public override void Draw(Graphics g)
+        {
+            GraphicsContainer gContainer = g.BeginContainer();
+            Matrix mx = g.Transform;
+            if (m_Rotation != 0f)
+            {
+                // Rotation turns about the top-left corner rather than the centre, appended after
+                // the existing transform.
+                mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+                g.Transform = mx;
+            }
+            // The rectangle is built from Width and Height as they are; a negative size is passed
+            // to GDI+ without any change.
+            Rectangle drawRectangle = new Rectangle(X, Y, Width, Height);
+            if (Fill)
+            {
+                g.FillRectangle(new SolidBrush(FillColor), drawRectangle);
+            }
+            Pen drawPen = new Pen(LineColor, LineWidth);
+            g.DrawRectangle(drawPen, drawRectangle);
+            g.EndContainer(gContainer);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace SELVARIA
+{
+    /// <summary>
+    /// Marker attributes carrying no data.
+    /// </summary>
+    public class AddressAttribute : Attribute
+    {
+    };
+    public class NameAttribute : Attribute
+    {
+    }
+}

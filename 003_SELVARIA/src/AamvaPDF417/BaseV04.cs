@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.Contracts;
+
+namespace SELVARIA.AamvaPDF417
+{
+    class BaseV04 : AamvaPDF417
+    {
+        public BaseV04 (
+            int header_length,
+            int aamva_verision)
+            : base(header_length, aamva_verision)
+        {
+
+            Contract.Requires (header_length > 0);
+
+            // Both maps come from the 2D03 resource lists even though this base class is for
+            // version 4.
+            this.mandatory = DataElementMap (AamvaParserResources.Aamva2D03MandatoryElements);
+            this.optional = DataElementMap (AamvaParserResources.Aamva2D03OptionalElements);
+        }
+
+        /// <summary>
+        /// Each non-empty line has the form "CODE\tName". A line without a tab throws
+        /// IndexOutOfRange, and a duplicate code makes Add throw.
+        /// </summary>
+        Dictionary<string, string> DataElementMap (string list)
+        {
+            Contract.Requires (!string.IsNullOrEmpty (list));
+
+            var dt = new Dictionary<string, string> ();
+            var codes = list.Split ('\n');
+            foreach (var code in codes) {
+                if (!string.IsNullOrEmpty (code)) {
+                    var tmp = code.Split ('\t');
+                    dt.Add (tmp [0], tmp [1]);
+                }
+            }
+            return dt;
+        }
+
+    }
+}

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using SELVARIA.aamva_parser;
+
+namespace SELVARIA.AamvaPDF417
+{
+	[AamvaPDF417Parser("AAMVA DL/ID 2005", Priority=1, Guid="{AEC348D1-8A75-4318-9B9F-98A50263FB85}")]
+	sealed class V01_AB: BaseV03, IParser
+	{
+		int jurisdiction_version_number;
+		public ParserResult Parse(string normalizedText, string scannedText)
+		{
+			System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(normalizedText), AamvaParserResources.TextCannotBeEmpty);
+			_fields = new Dictionary<string, string>();
+			fields_desc = new Dictionary<string, string>(); //to cache string descriptions
+			found_bar_codes = new Dictionary<string, string>();
+			_fields.Add("SPEC", "AAMVA DL/ID 2005");
+
+			// Parses the raw scanned text, not the normalized text, so the separators and padding
+			// are exactly as decoded.
+			source = scannedText;
+
+			int I = Debug.IndentLevel;
+			try {
+				Debug.IndentLevel++;
+				ParseHeader();
+				Debug.IndentLevel--;
+				CreateDictionary();
+				Debug.IndentLevel++;
+				ParseFields(mandatory, true);
+				Debug.IndentLevel--;
+				Debug.IndentLevel++;
+				ParseFields(optional, false);
+				Debug.IndentLevel--;
+				var p = new IdentityCardPresenter(_fields);
+				return new ParserResult(p, _fields.Keys.ToArray(), _failed.ToArray());
+			} catch (ParserException e) {
+				Error(I, e);
+			} catch(Exception e) {
+				Error(I, e);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Looks through the 10-character subfile designators starting at header_length and records
+		/// the first DL or ID type. Element parsing then starts at a fixed offset of 41, not at the
+		/// designator's own offset field.
+		/// </summary>
+		protected override void CreateDictionary()
+		{
+			System.Diagnostics.Contracts.Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+			System.Diagnostics.Contracts.Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+			System.Diagnostics.Contracts.Contract.Requires<ParserException>(source != null);
+			System.Diagnostics.Contracts.Contract.EnsuresOnThrow<ParserException>( found_bar_codes != null);
+			
+			int position = header_length;
+			int detected_type = 0;
+			for(int i = 0; i < number_of_entries; i++){
+				// Substring throws when the text ends before position+2. This happens if
+				// number_of_entries is larger than the designators actually present.
+				string s = source.Substring(position,2);
+				switch(s){
+					case "DL":
+					case "ID":
+						this._fields["DTYPE"] = s;
+						detected_type++;
+						break;
+				}
+				if(detected_type > 0) {
+					break;
+				}
+				position+=10;
+			}
+			int len = source.Length;
+			int detected_subfiele_type_and_record_len = 41;
+			int record_len = len - detected_subfiele_type_and_record_len;
+			string subr = source.Substring(detected_subfiele_type_and_record_len, record_len);
+			// Drops the subfile type and a leading "L" so that the first element code lines up
+			// with the start of the first chunk.
+			if(subr.StartsWith("DL") || subr.StartsWith("ID")) {
+				subr = subr.Substring(2);
+			}
+			if(subr.StartsWith("L")) {
+				subr = subr.Substring(1);
+			}
+			// Both the element separator and the segment terminator split elements. A chunk
+			// shorter than three characters carries no code and is skipped.
+			var chunk = subr.Split(new [] {data_element_separator,segment_terminator});
+			foreach (var item in chunk) {
+				if(string.IsNullOrEmpty(item) || item.Length < 3) {
+					continue;
+				}
+				var fld_id =   item.Substring(0,3);
+				var fld_val =  item.Substring(3, (item.Length -3) ).Trim(new [] {' ', '\t' , '\r', '\n'});
+				if ( ! found_bar_codes.ContainsKey(fld_id)) {
+					found_bar_codes.Add(fld_id, fld_val);
+				} else  found_bar_codes[fld_id] = fld_val;
+			}
+		}
+
+		
+		void ParseFields(Dictionary<string,string> codes, bool mandatory)
+		{
+			string value;
+			foreach(string fe_id in codes.Keys) {
+				if (found_bar_codes.ContainsKey(fe_id))	 {
+					if (found_bar_codes.TryGetValue(fe_id,out value))
+					{
+						var ndi_key = codes[fe_id];
+						_fields.Add(ndi_key, value);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The header is 19 characters long and the expected version is 1, even though the SPEC
+		/// says 2005.
+		/// </summary>
+		public V01_AB()
+			: base(19, 1)
+		{
+		}
+
+		void ParseHeader()
+		{
+			System.Diagnostics.Contracts.Contract.Requires(source.Length > this.header_length);
+			System.Diagnostics.Contracts.Contract.EnsuresOnThrow<ParserException>(number_of_entries > 0);
+			if (source[0] != '@'){
+				throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
+			}
+			data_element_separator = source[1];
+			record_separator = source[2];
+			segment_terminator = source[3];
+			file_type = source.Substring(4, 5);
+			_fields.Add("IIN", source.Substring(9, 6) );
+			// The version and count digits are trimmed of NUL and space padding before conversion.
+			// Without this, padded headers would throw FormatException.
+			if (this.aamva_version_number != Convert.ToInt32(source.Substring(15, 2).Trim(new [] {'\0', ' '}))){
+				throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
+			}
+			this.number_of_entries = Convert.ToInt32(source.Substring(17, 2).Trim(new [] {'\0', ' '}));
+			if (this.number_of_entries <= 0){
+				this.number_of_entries = 1;
+			}
+		}
+	}
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.Contracts;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
+using System.Globalization;
+using SELVARIA.CAC;
+using SELVARIA.HealthCard;
+using SELVARIA.MagneticStripe;
+using SELVARIA.MRZ;
+
+namespace SELVARIA
+{
+    public partial class CommonParser
+    {
+        static readonly List<ParserInfo> _parsers;
+
+        static CommonParser()
+        {
+            _parsers = new List<ParserInfo>(FindParsers());
+            // Sorting by priority fixes the order readers are tried in, which also breaks ties
+            // when two results get the same weight.
+            _parsers.Sort();
+            // All reader types are enabled by default; narrowing this static setting affects every
+            // later call process-wide.
+            CommonParser.ParserType = ParserType.All;
+        }
+
+        public static ParserType ParserType { get; set; }
+
+        private static IEnumerable<ParserInfo> FindParsers()
+        {
+            // A type counts as a reader only if it carries one of the five marker attributes; the
+            // first attribute found wins, and the type must have a public parameterless
+            // constructor and implement IParser or discovery fails in the static constructor.
+            return from type in Assembly.GetExecutingAssembly().GetTypes()
+                   let attr = (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(AamvaPDF417ParserAttribute))
+                           ?? (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(MagneticStripeParserAttribute))
+                           ?? (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(CACPDF417ParserAttribute))
+                           ?? (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(HealthCardParserAttribute))
+                           ?? (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(MrzParserAttribute))
+                   where null != attr
+                   let parser = (IParser)Assembly.GetExecutingAssembly().CreateInstance(type.FullName)
+                   select new ParserInfo(parser) { Priority = attr.Priority, Guid =new Guid(attr.Guid), Version = attr.Version, 
+                   ParserType = attr.ParserType, CountryCode = attr.CountryCode, JC = attr.JC};
+        }
+        public static ParserResult Parse(string scanned_text)
+        {
+            Contract.Requires(!String.IsNullOrEmpty(scanned_text),                   AamvaParserResources.TextCannotBeEmpty);
+            // Readers get the normalized, upper-cased text plus the untouched original, in case
+            // they need the raw characters.
+            Contract.Requires(!String.IsNullOrEmpty(scanned_text.ToUpper()),         AamvaParserResources.TextCannotBeEmpty);
+
+            try
+            {
+                List<ParserResult> results = new List<ParserResult>();
+                string normalized_text = NormalizeScan(scanned_text).ToUpper();
+                // Weight is parsed field count, plus 100 if the country code matches the reader's
+                // declared country, plus 50 if the jurisdiction matches. For example 12 fields
+                // with a country match but no jurisdiction match scores 112, beating 60 fields
+                // with no match.
+                var _pr = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) select new { pi = pi, r = pi.Parser.Parse(normalized_text, scanned_text) } into each where each.r != null select new { v = each, countryCode = each.r.IdentityCardPresenter.CountryCode } into countryCode select new { v = countryCode, jc = countryCode.v.r.IdentityCardPresenter.JurisdictionCode } into jc select new { w = jc, weight = jc.v.v.r.ParcedFields.Length + (jc.v.countryCode == jc.v.v.pi.CountryCode ? 100 : 0) + (jc.jc == jc.v.v.pi.JC ? 50 : 0) } into _result
+                            orderby _result.weight descending
+                            select new { idPresenter = _result.w.v.v.r, p = _result.w.v.v.pi.Version, guid = _result.w.v.v.pi.Guid, parserType = _result.w.v.v.pi.ParserType, countryCode = _result.w.v.v.pi.CountryCode, jc = _result.w.v.v.pi.JC }
+                    ).ToArray().FirstOrDefault();
+
+                // Stamps the winning reader's version and id on both the result and its presenter
+                // so callers can tell which reader produced it.
+                if (null != _pr)
+                {
+                    ParserResult _ret = _pr.idPresenter;
+                    _ret.IdentityCardPresenter.Specification = _pr.p;
+                    _ret.IdentityCardPresenter.ParserGuid = _pr.guid;
+                    _ret.IdentityCardPresenter.ParserType = _pr.parserType;
+                    _ret.Specification = _pr.p;
+                    _ret.ParserId = _pr.guid;
+                    return _ret;
+                }
+            }
+            catch
+            {
+                // Any exception from any reader, or from normalization, is swallowed and turns
+                // into a null result.
+                ;
+            }
+            return null;
+        }
+        public static AamvaCard ParseCardOnly(string scanned_text)
+        {
+            Contract.Requires(!String.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);
+            Contract.Requires(!String.IsNullOrEmpty(scanned_text.ToUpper()), AamvaParserResources.TextCannotBeEmpty);
+
+            try
+            {
+                List<ParserResult> results = new List<ParserResult>();
+                string normalized_text = NormalizeScan(scanned_text).ToUpper();
+                // Same scoring as Parse; only the winning card's properties are copied out.
+                var res = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) select new { pi = pi, r = pi.Parser.Parse(normalized_text, scanned_text) } into each where each.r != null select new { v = each, countryCode = each.r.IdentityCardPresenter.CountryCode } into countryCode select new { v = countryCode, jc = countryCode.v.r.IdentityCardPresenter.JurisdictionCode } into jc select new { w = jc, weight = jc.v.v.r.ParcedFields.Length + (jc.v.countryCode == jc.v.v.pi.CountryCode ? 100 : 0) + (jc.jc == jc.v.v.pi.JC ? 50 : 0) } into _result
+                            orderby _result.weight descending
+                            select new { idPresenter = _result.w.v.v.r, p = _result.w.v.v.pi.Version, guid = _result.w.v.v.pi.Guid, parserType = _result.w.v.v.pi.ParserType, countryCode = _result.w.v.v.pi.CountryCode, jc = _result.w.v.v.pi.JC }
+                                ).FirstOrDefault();
+
+                if (null != res)
+                {
+                    ParserResult _ret = res.idPresenter;
+                    _ret.IdentityCardPresenter.Specification = res.p;
+                    _ret.IdentityCardPresenter.ParserGuid = res.guid;
+                    _ret.IdentityCardPresenter.ParserType = res.parserType;
+                    _ret.Specification = res.p;
+                    _ret.ParserId = res.guid;
+                    return SmartCopy.CopyProperties<AamvaCard>(_ret.IdentityCardPresenter);
+                }
+            }
+            catch
+            {
+                ;
+            }
+            return null;
+        }
+
+        public static string NormalizeScan(string original)
+        {
+            string correctHeader = new string(new char[] { '@', '\n', '\x1e', '\r' });
+            string[] corruptedHeaders = new string[] { 
+            new string(new char[] { '@', '\r', '\n', '\x1e', '\r', '\n' }), 
+            new string(new char[] { '@', '\n', ' ', '\n' }), 
+            new string(new char[] { '@', '\n', '\n' }), 
+            new string(new char[] { '@', '\n', '\r' }) };
+
+            // Strips leading non-printable bytes that some scanners emit before the data.
+            string result = Regex.Replace(original, @"^[^\x20-\x7E]*", "");
+
+            // Some scanners write control characters as bracketed hex such as [0A]; if those
+            // appear, non-printables are dropped from the original text and every [XX] token is
+            // turned back into its character.
+            if (Regex.IsMatch(result, @"(?<code>(\[0A\])|(\[0D\]))"))
+            {
+                result = Regex.Replace(original, @"[^\x20-\xFF]*", "");
+
+                MatchEvaluator evaluator = new MatchEvaluator((match) =>
+                {
+                    int code = int.Parse(match.Value.ToString(CultureInfo.InvariantCulture).Substring(1, 2), NumberStyles.HexNumber);
+                    return Convert.ToChar(code).ToString(CultureInfo.InvariantCulture);
+                });
+
+                result = Regex.Replace(result, @"(?<code>\[[\dA-F]{2}\])", evaluator);
+            }
+
+            // Literal backslash-n and backslash-r sequences become real line breaks, and nulls are
+            // removed, before the header fix-up can match.
+            result = result.Replace("\0", "").Replace(@"\n", "\n").Replace(@"\r", "\r").Trim(' ', '\r', '\n');
+
+            // Known damaged barcode headers are rewritten to the standard header, and the
+            // remaining CRLF pairs then collapse to LF.
+            return corruptedHeaders.Aggregate(result, (current, corruptedHeader) => current.Replace(corruptedHeader, correctHeader)).Replace("\r\n", "\n");
+        }
+    }
+}

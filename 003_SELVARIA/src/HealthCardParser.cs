@@ -1,0 +1,273 @@
+using System;
+using System.Reflection;
+using System.Collections.Generic;
+using System.Linq;
+using SELVARIA.Log;
+using SELVARIA.MagneticStripe;
+using SELVARIA.AamvaPDF417;
+using SELVARIA.HealthCard;
+using SELVARIA.DMVBarcode;
+
+namespace SELVARIA
+{
+    /// <summary>
+    /// Property names must match the presenter's properties for SmartCopy to fill them; a renamed
+    /// member is left null.
+    /// </summary>
+    [System.Runtime.Serialization.DataContract]
+    public class AamvaCard
+    {
+        [System.Runtime.Serialization.DataMember]
+        public string Address1 { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Address2 { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public DateTime? Birthdate { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string City { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string ClassificationCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Country { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string EndorsementsCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public DateTime? ExpirationDate { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string EyeColor { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string FirstName { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string FullName { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Gender { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string HairColor { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Height { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string IIN { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public DateTime? IssueDate { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string IssuedBy { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string JurisdictionCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string LastName { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string LicenseNumber { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string MiddleName { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string NamePrefix { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string NameSuffix { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string PostalCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Race { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string RestrictionCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string Specification { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string WeightKG { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string WeightLBS { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string ParserId { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string CountryCode { get; set; }
+
+        [System.Runtime.Serialization.DataMember]
+        public string DocumentType { get; set; }
+    }
+
+    public class HealthCardParser
+    {
+        /// <summary>
+        /// Wraps a discovered reader with the ordering and identity values taken from its
+        /// attribute.
+        /// </summary>
+        private class ParserInfo : IComparable<ParserInfo>
+        {
+            private IParser _parser;
+
+            public ParserInfo(IParser parser)
+            {
+                System.Diagnostics.Contracts.Contract.Requires(parser != null);
+                this.Parser = parser;
+            }
+
+            internal int Priority { get; set; }
+            internal IParser Parser
+            {
+                get
+                {
+                    IParser i = _parser;
+                    System.Diagnostics.Contracts.Contract.Ensures(i != null);
+                    return i;
+                }
+                private set
+                {
+                    System.Diagnostics.Contracts.Contract.Requires(value != null);
+                    _parser = value;
+                }
+            }
+            internal Guid Guid { get; set; }
+            internal string Version { get; set; }
+
+            /// <summary>
+            /// A lower Priority sorts first. Subtraction is fine only while priorities stay small
+            /// enough not to overflow.
+            /// </summary>
+            public int CompareTo(ParserInfo other)
+            { return Priority - other.Priority; }
+        }
+
+
+        /// <summary>
+        /// The list is built once per process from the readers in this assembly. Each instance is
+        /// shared by every call.
+        /// </summary>
+        private static List<ParserInfo> _parsers = new List<ParserInfo>(FindParsers());
+
+        static IEnumerable<ParserInfo> FindParsers()
+        {
+            // Only types marked with HealthCardParserAttribute are picked up. CreateInstance needs
+            // a public parameterless constructor, and a type that does not implement IParser gives
+            // null, which fails the ParserInfo precondition.
+            return Assembly.GetExecutingAssembly()
+                .GetTypes().Select(type => new { type = type, attr = Attribute.GetCustomAttribute(type, typeof(HealthCardParserAttribute)) as IParserAttribute })
+                .Where(entry => null != entry.attr)
+                .Select(entry => new { entry, parser = Assembly.GetExecutingAssembly().CreateInstance(entry.type.FullName) as IParser })
+                .Select(it => new ParserInfo(it.parser) { Priority = it.entry.attr.Priority, Guid = new Guid(it.entry.attr.Guid), Version = it.entry.attr.Version });
+        }
+
+        static HealthCardParser()
+        {
+            // This sort only sets the order in which readers are tried. The winner is picked later
+            // by the count of parsed fields, and OrderByDescending keeps priority order among
+            // ties.
+            _parsers.Sort();
+        }
+
+        public static ParserResult Parse(string scanned_text)
+        {
+            System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);
+            System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text.ToUpper()), AamvaParserResources.TextCannotBeEmpty);
+            // Readers receive the upper-cased text, so their patterns and header checks must
+            // expect upper case. The raw scan is passed along as well.
+            string normalized_text = NormalizeScan(scanned_text).ToUpper();
+
+            // Every reader runs on every scan, because the query is enumerated in full to sort by
+            // field count. For example, a result with 12 parsed fields beats one with 3.
+            var foundParsers =
+                    _parsers
+                    .Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
+                    .Where(it => it.r != null)
+                    .OrderByDescending(it => it.r.ParcedFields.Length);
+            var results1 = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
+            var firstParcer = results1.ToArray().FirstOrDefault();
+
+            if (firstParcer != null)
+            {
+                var result = firstParcer.r;
+                // The version and GUID come from the winning reader's attribute and are written
+                // onto both the result and its presenter.
+                result.IdentityCardPresenter.Specification = firstParcer.Version;
+                result.IdentityCardPresenter.ParserGuid = firstParcer.Guid;
+                result.Specification = firstParcer.Version;
+                result.ParserId = firstParcer.Guid;
+                return result;
+            }
+            // Null means no reader accepted the text.
+            return null;
+        }
+
+        public static AamvaCard ParseCardOnly(string scanned_text)
+        {
+            System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);
+            System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text.ToUpper()), AamvaParserResources.TextCannotBeEmpty);
+            string normalized_text = NormalizeScan(scanned_text).ToUpper();
+
+            var foundParsers =
+                    _parsers
+                    .Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
+                    .Where(it => it.r != null)
+                    .OrderByDescending(it => it.r.ParcedFields.Length);
+            var results1 = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
+
+            // OrderByDescending still makes this call run every reader, just as ToArray does in
+            // Parse.
+            var firstParcer = results1.FirstOrDefault();
+
+            if (firstParcer != null)
+            {
+                var result = firstParcer.r;
+                result.IdentityCardPresenter.Specification = firstParcer.Version;
+                result.IdentityCardPresenter.ParserGuid = firstParcer.Guid;
+                result.Specification = firstParcer.Version;
+                result.ParserId = firstParcer.Guid;
+
+                // The result has the same fields as Parse, copied into the serialisable card
+                // record.
+                var target = SmartCopy.CopyProperties<AamvaCard>(result.IdentityCardPresenter);
+
+                return target;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Repairs PDF417 headers that arrive with escaped or variant line breaks, so that header
+        /// offsets line up.
+        /// </summary>
+        static string NormalizeScan(string original)
+        {
+            string correctHeader = "@\n" + "\x1E" + "\r";
+            string[] belkin = new[] { "@\r\n" + "\x1E" + "\r" + "\n", "@\n" + " " + "\n", "@\n" + "\n", "@\n" + "\r" };
+            // Literal backslash-n and backslash-r sequences become real control characters before
+            // the header variants are matched.
+            string str = original
+                .Replace(@"\n", "\n")
+                .Replace(@"\r", "\r")
+                .Trim(' ', '\r', '\n');
+            str = belkin.Aggregate(str, (current, corruptedHeader) => current.Replace(corruptedHeader, correctHeader));
+            // CRLF is collapsed last, which can shorten a fixed header built with "\r". Changing
+            // this order moves every header offset.
+            return str.Replace("\r\n", "\n");
+        }
+    }
+}
