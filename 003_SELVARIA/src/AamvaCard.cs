@@ -11,4 +11,7 @@ namespace SELVARIA
     public class NameAttribute : Attribute
     {
     }
+    public class DocumentAttribute : Attribute
+    {
+    }
 }

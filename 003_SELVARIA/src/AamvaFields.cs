@@ -14,6 +14,7 @@ namespace SELVARIA
 		public static string MiddleName = "MiddleName";
 		public static string Name = "Name";
 		public static string LicenseNumber = "LicenseNumber";
+		public static string CustomerIdNumber = "CustomerIdNumber";
 		public static string MailingAddress = "MailingAddress";
 		public static string Birthdate = "Birthdate";
 		public static string MailingJurisdictionCode = "MailingJurisdictionCode";

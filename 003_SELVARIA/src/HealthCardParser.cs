@@ -2,11 +2,9 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
-using SELVARIA.Log;
 using SELVARIA.MagneticStripe;
 using SELVARIA.AamvaPDF417;
 using SELVARIA.HealthCard;
-using SELVARIA.DMVBarcode;
 
 namespace SELVARIA
 {

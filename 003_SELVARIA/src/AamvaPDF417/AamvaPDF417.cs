@@ -33,9 +33,9 @@ namespace SELVARIA.AamvaPDF417
         {
             try
             {
-                Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-                Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-                Contract.Requires<ParserException>(source != null);
+                Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+                Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+                Contract.Requires(source != null);
 
                 int offset = header_length;
                 string type = string.Empty;

@@ -55,12 +55,12 @@ namespace SELVARIA.AamvaPDF417
 			{
 				// Any failure, whether in the header or a field, gives a null result instead of a
 				// partial one.
-				Error(indent: indent, o: ex);
+				Error(indent: indent, ex: ex);
 				return null;
 			}
 			catch (Exception ex)
 			{
-				Error(indent: indent, o: ex);
+				Error(indent: indent, ex: ex);
 				return null;
 			}
 		}
@@ -107,7 +107,7 @@ namespace SELVARIA.AamvaPDF417
 
 
 		public V01()
-			: base(header_length: 19, aamva_version_number: 1)
+			: base(header_length: 19, aamva_verision: 1)
 		{
 		}
 
@@ -120,7 +120,7 @@ namespace SELVARIA.AamvaPDF417
 				// Header layout: '@', element separator, record separator, segment terminator,
 				// file type at 4-8, IIN at 9-14, version at 15-16 and entry count at 17-18, which
 				// makes 19 characters.
-				Contract.Requires<ParserException>(this.source.Length > this.header_length);
+				Contract.Requires(this.source.Length > this.header_length);
 
 				// first character is an "@" (ANSI specification 7.2.3)
 				if (this.source[0] != '@')

@@ -5,7 +5,6 @@ using System.Diagnostics.Contracts;
 using System.Linq;
 using SELVARIA;
 using SELVARIA.aamva_parser;
-using SELVARIA.aamva_parser.IIN;
 
 namespace SELVARIA.AamvaPDF417
 {
@@ -28,9 +27,9 @@ namespace SELVARIA.AamvaPDF417
         protected override void CreateDictionary()
         {
             #region Contract
-            Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-            Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-            Contract.Requires<ParserException>(source != null);
+            Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+            Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+            Contract.Requires(source != null);
             Contract.EnsuresOnThrow<ParserException>(found_bar_codes != null);
             #endregion
 
@@ -170,7 +169,7 @@ namespace SELVARIA.AamvaPDF417
         {
 
             #region Contract
-            Contract.Requires<ParserException>(source.Length > header_length);
+            Contract.Requires(source.Length > header_length);
             Contract.EnsuresOnThrow<ParserException>(number_of_entries > 0);
             #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SELVARIA.aamva_parser;
-using SELVARIA.Log;
 
 namespace SELVARIA.AamvaPDF417
 {
@@ -106,9 +105,9 @@ namespace SELVARIA.AamvaPDF417
         {
             try
             {
-                System.Diagnostics.Contracts.Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-                System.Diagnostics.Contracts.Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-                System.Diagnostics.Contracts.Contract.Requires<ParserException>(source != null);
+                System.Diagnostics.Contracts.Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+                System.Diagnostics.Contracts.Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+                System.Diagnostics.Contracts.Contract.Requires(source != null);
 
                 // Subfile designators start right after the 18-character header and are 10
                 // characters each: a 2-character type, a 4-character offset and a 4-character
@@ -165,7 +164,7 @@ namespace SELVARIA.AamvaPDF417
             }
             catch (ParserException pe)
             {
-                System.Diagnostics.Contracts.Contract.EnsuresOnThrow(found_bar_codes != null, pe);
+                System.Diagnostics.Contracts.Contract.EnsuresOnThrow<ParserException>(found_bar_codes != null);
                 throw;
             }
         }
@@ -200,7 +199,7 @@ namespace SELVARIA.AamvaPDF417
             }
             catch (ParserException pe)
             {
-                System.Diagnostics.Contracts.Contract.EnsuresOnThrow(number_of_entries > 0, pe);
+                System.Diagnostics.Contracts.Contract.EnsuresOnThrow<ParserException>(number_of_entries > 0);
                 throw;
             }
         }

@@ -46,9 +46,9 @@ namespace SELVARIA.AamvaPDF417
 		/// </summary>
 		protected override void CreateDictionary()
 		{
-			System.Diagnostics.Contracts.Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-			System.Diagnostics.Contracts.Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-			System.Diagnostics.Contracts.Contract.Requires<ParserException>(source != null);
+			System.Diagnostics.Contracts.Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+			System.Diagnostics.Contracts.Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+			System.Diagnostics.Contracts.Contract.Requires(source != null);
 			System.Diagnostics.Contracts.Contract.EnsuresOnThrow<ParserException>( found_bar_codes != null);
 			
 			int position = header_length;

@@ -74,9 +74,9 @@ namespace SELVARIA.AamvaPDF417
         
         protected override void CreateDictionary ()
         {
-			Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-			Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-			Contract.Requires<ParserException>(source != null);
+			Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+			Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+			Contract.Requires(source != null);
 			Contract.EnsuresOnThrow<ParserException>(found_bar_codes != null);
 
 			try

@@ -26,9 +26,9 @@ namespace SELVARIA.AamvaPDF417
         {
             // header_length and number_of_entries are set by the base constructor and ParseHeader,
             // so this must run after ParseHeader.
-            Contract.Requires<ParserException>(header_length > 0, AamvaParserResources.ErrorHeaderSize);
-            Contract.Requires<ParserException>(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
-            Contract.Requires<ParserException>(source != null);
+            Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
+            Contract.Requires(number_of_entries > 0, AamvaParserResources.ErrorZeroEntries);
+            Contract.Requires(source != null);
             Contract.EnsuresOnThrow<ParserException>(found_bar_codes != null);
 
             int i = header_length;

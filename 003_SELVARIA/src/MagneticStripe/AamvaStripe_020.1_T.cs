@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Diagnostics.Contracts;
 using System.Text.RegularExpressions;
 using SELVARIA.aamva_parser;
-using AG.AamvaMSR;
 
 namespace SELVARIA.MagneticStripe
 {
