@@ -6,20 +6,180 @@ namespace SELVARIA.Tests.Parser
 {
     public class CommonParserTests
     {
-        [Fact]
-        public void Pdf417_2009()
+        static IdentityCardPresenter Parse(string text, string specification)
         {
-            var card = CommonParser.Parse(CardText.Pdf417("ANSI ", "636014", "0400", CardText.Elements2009)).IdentityCardPresenter;
-            Assert.Equal("AAMVA DL/ID 2009", card.Specification);
-            Assert.Equal("JANE", card.FirstName);
-            Assert.Equal("SAMPLE", card.LastName);
-            Assert.Equal("D1234567", card.LicenseNumber);
+            var result = CommonParser.Parse(text);
+            Assert.NotNull(result);
+            Assert.Equal(specification, result.Specification);
+            Assert.Equal(specification, result.IdentityCardPresenter.Specification);
+            return result.IdentityCardPresenter;
+        }
+
+        static void AssertHolder(IdentityCardPresenter card, string first, string last, string number, string jc, string issuer, string country)
+        {
+            Assert.Equal(first, card.FirstName);
+            Assert.Equal(last, card.LastName);
+            Assert.Equal(number, card.LicenseNumber);
             Assert.Equal(new DateTime(1985, 7, 4), card.Birthdate);
             Assert.Equal(new DateTime(2030, 7, 4), card.ExpirationDate);
+            Assert.Equal(jc, card.JurisdictionCode);
+            Assert.Equal(issuer, card.IssuedBy);
+            Assert.Equal(country, card.CountryCode);
+        }
+
+        [Fact]
+        public void Pdf417_2000_AnsiAndAamvaHeaders()
+        {
+            foreach (var fileType in new[] { "ANSI ", "AAMVA" })
+            {
+                var card = Parse(CardText.Pdf417(fileType, "636015", "01", CardText.Elements2000), "AAMVA DL/ID 2000");
+                AssertHolder(card, "JOHN", "SAMPLE", "12345678", "TX", "Texas", "USA");
+                Assert.Equal("Q", card.MiddleName);
+                Assert.Equal("100 TEST ROAD", card.Address1);
+                Assert.Equal("AUSTIN", card.City);
+                Assert.Equal("78701", card.PostalCode);
+                Assert.Equal("Male", card.Gender);
+            }
+        }
+
+        [Fact]
+        public void Pdf417_2005_2009_2011()
+        {
+            foreach (var version in new[] { "03", "04", "06" })
+            {
+                var spec = version == "03" ? "AAMVA DL/ID 2005" : version == "04" ? "AAMVA DL/ID 2009" : "AAMVA DL/ID 2011";
+                var card = Parse(CardText.Pdf417("ANSI ", "636015", version + "00", CardText.Elements2009), spec);
+                AssertHolder(card, "JANE", "SAMPLE", "12345678", "TX", "Texas", "USA");
+                Assert.Equal("QUINN", card.MiddleName);
+                Assert.Equal("787010000", card.PostalCode);
+                Assert.Equal("Female", card.Gender);
+                Assert.Equal(new DateTime(2022, 7, 4), card.IssueDate);
+            }
+        }
+
+        [Fact]
+        public void Pdf417_Canada()
+        {
+            var card = Parse(CardText.Pdf417("ANSI ", "636012", "0100", CardText.ElementsCanada), "AAMVA DL/ID 2000");
+            AssertHolder(card, "JOHN", "SAMPLE", "123456789", "ON", "Ontario", "CAN");
+            Assert.Equal("M5V 2T6", card.PostalCode);
+        }
+
+        [Fact]
+        public void Pdf417_Alberta()
+        {
+            // The Alberta layout: a four-letter file type and the data right after "DL" and a
+            // four-digit offset, at position 26.
+            var text = "@\n\x1e\rANSI604432030001DL0026DL" + string.Join("\n", CardText.ElementsCanada).Replace("TORONTO", "CALGARY").Replace("DAJON", "DAJAB") + "\r";
+            var card = Parse(text, "AAMVA DL/ID 2005");
+            AssertHolder(card, "JOHN", "SAMPLE", "123456789", "AB", "Alberta", "CAN");
+            Assert.Equal("CALGARY", card.City);
+        }
+
+        [Fact]
+        public void Stripe_Standard3Track()
+        {
+            var card = Parse(CardText.Stripe, "AAMVA DL/ID 2000");
+            AssertHolder(card, "JANE", "SAMPLE", "AB123456", "OH", "Ohio", "USA");
+            Assert.Equal("Q", card.MiddleName);
+            Assert.Equal("100 TEST ROAD", card.Address1);
+            Assert.Equal("COLUMBUS", card.City);
+            Assert.Equal("43215", card.PostalCode);
             Assert.Equal("Female", card.Gender);
-            Assert.Equal("CA", card.JurisdictionCode);
-            Assert.Equal("California", card.IssuedBy);
-            Assert.Equal("USA", card.CountryCode);
+            Assert.Equal("5'08\"", card.Height);
+            Assert.Equal("180", card.WeightLBS);
+            Assert.Equal("Brown", card.HairColor);
+            Assert.Equal("Blue", card.EyeColor);
+            Assert.Equal("D", card.ClassificationCode);
+            Assert.Equal(ParserType.AamvaMagneticStripe, card.ParserType);
+        }
+
+        [Fact]
+        public void Stripe_Variants()
+        {
+            // 014 Canada: tracks ended by "?", the fixed part one further on.
+            var card = Parse("%ABCALGARY^SAMPLE$JOHN^100 TEST AVE SW^?;6044320123456789=300719850704?%0 T2P1A1      5 NONE      NONE1175080BROBLU?", "AAMVA DL/ID 2000 Canada");
+            AssertHolder(card, "JOHN", "SAMPLE", "0123456789", "AB", "Alberta", "CAN");
+            Assert.Equal("T2P 1A1", card.PostalCode);
+            // 015: track 3 starts with "#", shifting the fixed part by one.
+            card = Parse("%AZPHOENIX^SAMPLE$JANE^100 TEST ROAD^?;636026123456789=300719850704?#0  850011234   D NONE      NONE2508180BROBLU?", "AAMVA DL/ID 2000");
+            AssertHolder(card, "JANE", "SAMPLE", "123456789", "AZ", "Arizona", "USA");
+            Assert.Equal("85001-1234", card.PostalCode);
+            Assert.Equal("D", card.ClassificationCode);
+            // 019: a separator between the IIN and the number.
+            card = Parse("%AZPHOENIX^SAMPLE$JANE^100 TEST ROAD^?;636026=123456789=300719850704?%0 85001      D NONE      NONE2508180BROBLU?", "AAMVA DL/ID 2000");
+            AssertHolder(card, "JANE", "SAMPLE", "123456789", "AZ", "Arizona", "USA");
+            // 020.1: track 2 alone, the overflow digits first.
+            card = Parse(";63601512345678=300719850704=9=?", "AAMVA DL/ID 2000");
+            AssertHolder(card, "", "", "912345678", "TX", "Texas", "USA");
+        }
+
+        [Fact]
+        public void Stripe_Australian()
+        {
+            var card = Parse("%3VIC^SAMPLE JOHN^1234567890^?", "Australian DL");
+            Assert.Equal("1234567890", card.LicenseNumber);
+            Assert.Equal("SAMPLE JOHN", card.FullName);
+            Assert.Equal("AUS", card.CountryCode);
+        }
+
+        [Fact]
+        public void Cac_SponsorAndDependant()
+        {
+            var sponsor = Parse(CardText.Cac("1", "JOHN Q SAMPLE"), "Common Access Card v3");
+            Assert.Equal("1234567890", sponsor.LicenseNumber);
+            Assert.Equal("JOHN", sponsor.FirstName);
+            Assert.Equal("SAMPLE", sponsor.LastName);
+            Assert.Equal("5'10\"", sponsor.Height);
+
+            var dependant = Parse(CardText.Cac("0", "SAMPLE JANE Q"), "Common Access Card v3");
+            Assert.Equal("JANE", dependant.FirstName);
+            Assert.Equal("SAMPLE", dependant.LastName);
+            Assert.Equal("Q", dependant.MiddleName);
+            Assert.Equal(ParserType.CommonAccessCard, dependant.ParserType);
+        }
+
+        [Fact]
+        public void HealthCard()
+        {
+            var result = HealthCardParser.Parse(CardText.HealthCard);
+            Assert.Equal("Health Card", result.Specification);
+            var card = result.IdentityCardPresenter;
+            Assert.Equal("1234567890", card.LicenseNumber);
+            Assert.Equal("JANE", card.FirstName);
+            Assert.Equal("SAMPLE", card.LastName);
+            Assert.Equal(new DateTime(1985, 7, 4), card.Birthdate);
+            Assert.Equal(new DateTime(2030, 7, 4), card.ExpirationDate);
+            Assert.Equal(new DateTime(2022, 7, 4), card.IssueDate);
+            Assert.Equal("Female", card.Gender);
+        }
+
+        [Fact]
+        public void ParseCardOnly_GivesTheCardRecord()
+        {
+            var card = CommonParser.ParseCardOnly(CardText.Stripe);
+            Assert.Equal("AB123456", card.LicenseNumber);
+            Assert.Equal("SAMPLE,JANE,Q", card.FullName);
+            Assert.Equal("Columbus".ToUpper(), card.City);
+            Assert.Equal("JANE", HealthCardParser.ParseCardOnly(CardText.HealthCard).FirstName);
+        }
+
+        [Fact]
+        public void NormalizeScan_RepairsHeadersAndEscapes()
+        {
+            Assert.Equal("@\n\x1e\rANSI X", CommonParser.NormalizeScan("@\r\n\x1e\r\nANSI X"));
+            Assert.Equal("@\n\x1e\rANSI X", CommonParser.NormalizeScan("@\n\nANSI X"));
+            Assert.Equal("@\n\x1e\rANSI X", CommonParser.NormalizeScan("\x02@\n \nANSI X"));
+            Assert.Equal("@\nDAQ1\nDCS", CommonParser.NormalizeScan("@[0A]DAQ1[0D][0A]DCS"));
+            var escaped = CardText.Pdf417("ANSI ", "636015", "0400", CardText.Elements2009).Replace("\n", "[0A]").Replace("\r", "[0D]");
+            Assert.Equal("SAMPLE", CommonParser.Parse(escaped).IdentityCardPresenter.LastName);
+        }
+
+        [Fact]
+        public void UnrecognisedText_GivesNull()
+        {
+            Assert.Null(CommonParser.Parse("HELLO WORLD"));
+            Assert.Null(CommonParser.ParseCardOnly("HELLO WORLD"));
         }
     }
 }

@@ -129,9 +129,9 @@ namespace SELVARIA.HealthCard
                 var day = match.Groups[3].Value;
                 var eday = match.Groups[4].Value;
 
-                // A zero year, zero month or month above 12 returns without adding the field or
-                // recording a failure, so the "77", "88" and "99" cases below are never reached.
-                if (Int32.Parse(month) == 0 || Int32.Parse(year) == 0 || Int32.Parse(month) > 12)
+                // A zero year, zero month or month above 12 other than the "77", "88" and "99"
+                // codes below returns without adding the field or recording a failure.
+                if (Int32.Parse(month) == 0 || Int32.Parse(year) == 0 || Int32.Parse(month) > 12 && month != "77" && month != "88" && month != "99")
                     return;
 
                 // The two-digit year takes the current century: read in 2024, "31" becomes "2031".
@@ -154,9 +154,8 @@ namespace SELVARIA.HealthCard
                         return;
                     case "88": // Last Day of Second Month
                         {
-                            // Builds year + month + "1", e.g. "2031"+"05"+"1" = "2031051", which
-                            // is one digit short of the yyyyMMdd pattern.
-                            var dateStringEOBY = year + day + 1.ToString();
+                            // Builds year + birth month + "01", e.g. "2031"+"05"+"01" = "20310501".
+                            var dateStringEOBY = year + day + "01";
                             if (DateTimeExtension.TryParseExact(dateStringEOBY, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out val))
                             {
                                 val = val.AddMonths(1);
