@@ -1,4 +1,5 @@
 using System.ServiceModel;
+using AamvaDriverLicense = SELVARIA.AamvaCard;
 
 namespace Aamva
 {
