@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using SELVARIA.Shared;
+using Shared;
 
 
 namespace SELVARIA
@@ -22,7 +23,7 @@ namespace SELVARIA
 
         public event EventHandler MouseLButtonDown;
         public event EventHandler MouseLButtonUp;
-        public event EventHandler<Data2EventArgs<int, int>> MouseMove;
+        public event EventHandler<MessageEventArgs<int, int>> MouseMove;
 
 
         private void OnMouseLButtonDown()
@@ -71,10 +72,10 @@ namespace SELVARIA
                 int newX = np.X - _base.X;
                 int newY = np.Y - _base.Y;
 
-                Data2EventArgs<int, int> e = new Data2EventArgs<int, int>(newX, newY);
+                MessageEventArgs<int, int> e = new MessageEventArgs<int, int>(newX, newY);
 
 
-                EventHandler<Data2EventArgs<int, int>> move = MouseMove;
+                EventHandler<MessageEventArgs<int, int>> move = MouseMove;
 
                 if (move != null)
                     move(this, e);

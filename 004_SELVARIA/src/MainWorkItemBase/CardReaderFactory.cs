@@ -22,7 +22,7 @@ namespace SELVARIA.MainWorkItemBase
                 if (String.IsNullOrWhiteSpace(deviceName))
                     return null;
 
-                reader = new ReliableSerialReader(deviceName, cfgPortSettings);
+                reader = new CommStudioSerialReader(deviceName, cfgPortSettings);
                 if (!reader.IsAvailable)
                 {
                     reader.Dispose();

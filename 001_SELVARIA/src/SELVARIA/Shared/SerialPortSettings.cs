@@ -7,6 +7,7 @@ namespace SELVARIA.Shared
     /// Editable serial connection settings for a property grid. The attributes supply its labels,
     /// grouping, drop-downs and default marking.
     /// </summary>
+    [System.Serializable]
     public sealed class SerialPortSettings
     {
         #region Nested type: BaudRateConverter
