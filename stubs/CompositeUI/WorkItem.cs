@@ -122,6 +122,9 @@ namespace Microsoft.Practices.CompositeUI
             for (var workItem = _owner; workItem != null; workItem = workItem.Parent)
                 if (workItem.Services._services.TryGetValue(type, out service))
                     return service;
+            // The work item itself is a service of what it builds.
+            if (type.IsInstanceOfType(_owner))
+                return _owner;
             if (required)
                 throw new InvalidOperationException("The service " + type.FullName + " is missing.");
             return null;

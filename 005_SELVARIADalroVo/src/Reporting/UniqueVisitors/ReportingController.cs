@@ -6,6 +6,7 @@ using SELVARIA.UICommands;
 using System.Windows.Forms;
 using SELVARIA.DalroVo.Data;
 using SELVARIA.DalroVo.Groups;
+using SELVARIA.MainWorkItemBase;
 
 
 namespace SELVARIA.DalroVo.Reporting.UniqueVisitors
