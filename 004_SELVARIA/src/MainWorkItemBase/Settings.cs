@@ -16,6 +16,17 @@ namespace SELVARIA.MainWorkItemBase
             get { return _default; }
         }
 
+        /// <summary>
+        /// Mono writes the values that were not changed as empty ones, which come back empty: every
+        /// value is saved.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+                this[property.Name] = this[property.Name];
+            base.Save();
+        }
+
         /// <summary>The serial port the card reader is on; empty for none.</summary>
         [UserScopedSetting, DefaultSettingValue("")]
         public string ReadingDevice
