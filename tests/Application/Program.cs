@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using SELVARIA.DalroVo;
+using SELVARIA.MainWorkItemBase;
+using SELVARIA.Shared;
+
+namespace SELVARIA.Tests.Application
+{
+    /// <summary>
+    /// The product's work item started as Program.Main starts it, on a data folder of its own and
+    /// the default settings; Scan hands it a reading as the card reader does.
+    /// </summary>
+    sealed class Program : DalroVoWorkItem, IDisposable
+    {
+        public readonly List<string> Sounds = new List<string>();
+        public bool IsTerminated;
+
+        private Program(string folder)
+            : base(folder)
+        {
+            Terminated += (sender, e) => IsTerminated = true;
+        }
+
+        public static Program Start(Action<Settings> settings = null)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "selvaria-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Settings.Default.Reset();
+            if (settings != null)
+                settings(Settings.Default);
+            Settings.Default.Save();
+            var program = new Program(folder);
+            program.Run();
+            program.MainForm.Show();
+            return program;
+        }
+
+        protected override void PlaySound()
+        {
+            Sounds.Add("played");
+        }
+
+        public void Scan(string text)
+        {
+            OnCardRead(new CardReaderResult(text));
+        }
+
+        /// <summary>The menu item reached through the texts of the menus above it.</summary>
+        public ToolStripMenuItem Menu(params string[] path)
+        {
+            ToolStripItemCollection items = MainForm.MainMenuStrip.Items;
+            ToolStripMenuItem item = null;
+            foreach (var text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            return item;
+        }
+
+        public T Find<T>(string name) where T : Control
+        {
+            return (T)MainForm.Controls.Find(name, true).Single();
+        }
+
+        public string[] Files(string folder)
+        {
+            var path = Path.Combine(AppPath, folder);
+            return Directory.Exists(path) ? Directory.GetFiles(path) : new string[0];
+        }
+
+        public void Dispose()
+        {
+            Terminate();
+            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
+                form.Dispose();
+            Directory.Delete(AppPath, true);
+        }
+    }
+
+    /// <summary>
+    /// Answers the next dialog that opens while an action runs: looks at it, then closes it.
+    /// </summary>
+    static class Dialog
+    {
+        public static void Answer(Action action, Action<Form> answer)
+        {
+            var before = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
+            var answered = false;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible);
+                if (dialog == null || answered)
+                    return;
+                answered = true;
+                timer.Stop();
+                answer(dialog);
+                if (dialog.Visible)
+                    dialog.Close();
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            if (!answered)
+                throw new InvalidOperationException("No dialog opened.");
+        }
+
+        /// <summary>Every text shown in a dialog, its title first.</summary>
+        public static string Texts(Form dialog)
+        {
+            return dialog.Text + " " + string.Join(" ", All(dialog).Select(c => c.Text));
+        }
+
+        public static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        public static void Click(Form dialog, string buttonText)
+        {
+            All(dialog).OfType<Button>().Single(b => b.Text == buttonText).PerformClick();
+        }
+    }
+}
