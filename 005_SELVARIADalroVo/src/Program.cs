@@ -7,7 +7,7 @@ using SELVARIA.MainWorkItemBase;
 
 namespace SELVARIA.DalroVo
 {
-    static class Program
+    public static class Program
     {
         /// <summary>The product's data folder, in the user's local application data.</summary>
         public static string DataFolder
@@ -20,11 +20,7 @@ namespace SELVARIA.DalroVo
         {
             Application.EnableVisualStyles();
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-            Application.ThreadException += (sender, e) =>
-            {
-                global::SELVARIA.Shared.Log.Instance.Error("Unhandled exception.", e.Exception);
-                MessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            };
+            Application.ThreadException += OnThreadException;
             if (Settings.Default.ShowSplashScreen)
                 ShowSplashScreen();
 
@@ -36,6 +32,13 @@ namespace SELVARIA.DalroVo
             workItem.Terminated += (sender, e) => { if (!ending) { ending = true; workItem.MainForm.Close(); } };
             workItem.MainForm.FormClosed += (sender, e) => { if (!ending) { ending = true; workItem.Terminate(); } };
             Application.Run(workItem.MainForm);
+        }
+
+        /// <summary>An exception the window did not handle is logged and shown, and the program goes on.</summary>
+        public static void OnThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            global::SELVARIA.Shared.Log.Instance.Error("Unhandled exception.", e.Exception);
+            MessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         private static void ShowSplashScreen()
