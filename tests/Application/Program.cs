@@ -83,23 +83,23 @@ namespace SELVARIA.Tests.Application
     }
 
     /// <summary>
-    /// Answers the next dialog that opens while an action runs: looks at it, then closes it.
+    /// Answers the dialogs that open while an action runs, in turn: each answer looks at its
+    /// dialog and may click in it; a dialog still open after its answer is closed.
     /// </summary>
     static class Dialog
     {
-        public static void Answer(Action action, Action<Form> answer)
+        public static void Answer(Action action, params Action<Form>[] answers)
         {
-            var before = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
-            var answered = false;
+            var seen = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
+            int next = 0;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
-                var dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible);
-                if (dialog == null || answered)
+                var dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => !seen.Contains(f) && f.Visible);
+                if (dialog == null || next >= answers.Length)
                     return;
-                answered = true;
-                timer.Stop();
-                answer(dialog);
+                seen.Add(dialog);
+                answers[next++](dialog);
                 if (dialog.Visible)
                     dialog.Close();
             };
@@ -112,14 +112,15 @@ namespace SELVARIA.Tests.Application
             {
                 timer.Dispose();
             }
-            if (!answered)
-                throw new InvalidOperationException("No dialog opened.");
+            if (next < answers.Length)
+                throw new InvalidOperationException(next + " of " + answers.Length + " dialogs opened.");
         }
 
-        /// <summary>Every text shown in a dialog, its title first.</summary>
+        /// <summary>Every text shown in a dialog, its title first (Mono draws a message box's text itself).</summary>
         public static string Texts(Form dialog)
         {
-            return dialog.Text + " " + string.Join(" ", All(dialog).Select(c => c.Text));
+            var message = dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return dialog.Text + " " + (message == null ? "" : message.GetValue(dialog) + " ") + string.Join(" ", All(dialog).Select(c => c.Text));
         }
 
         public static IEnumerable<Control> All(Control parent)
