@@ -25,10 +25,13 @@ namespace SELVARIA.Tests.Application
             Terminated += (sender, e) => IsTerminated = true;
         }
 
-        public static Program Start(Action<Settings> settings = null)
+        /// <summary>Starts on a new data folder whose visitor log holds the cards given.</summary>
+        public static Program Start(Action<Settings> settings = null, params Card[] logged)
         {
             var folder = Path.Combine(Path.GetTempPath(), "selvaria-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            using (var file = File.Create(Path.Combine(folder, "visitors.xml")))
+                new System.Runtime.Serialization.DataContractSerializer(typeof(List<Card>)).WriteObject(file, logged.ToList());
             Settings.Default.Reset();
             if (settings != null)
                 settings(Settings.Default);
