@@ -24,13 +24,13 @@ namespace SELVARIA.DalroVo.Groups
             ClientSize = new System.Drawing.Size(660, 320);
             Controls.AddRange(new Control[] { _groupList, _groupName, _memberList, _memberEdit });
             AddButton("buttonAddGroup", "Add group", 8, 244, AddGroup);
-            AddButton("buttonRenameGroup", "Rename", 98, 244, RenameGroup);
+            AddButton("buttonRenameGroup", "Rename", 112, 244, RenameGroup);
             AddButton("buttonDeleteGroup", "Delete group", 8, 274, DeleteGroup);
             AddButton("buttonAddMember", "Add member", 404, 214, AddMember);
-            AddButton("buttonEditMember", "Update member", 494, 214, EditMember);
+            AddButton("buttonEditMember", "Update member", 508, 214, EditMember);
             AddButton("buttonRemoveMember", "Remove member", 196, 214, RemoveMember);
-            AddButton("buttonSave", "Save", 494, 284, Save);
-            AddButton("buttonClose", "Close", 574, 284, (s, e) => Close());
+            AddButton("buttonSave", "Save", 452, 284, Save);
+            AddButton("buttonClose", "Close", 556, 284, (s, e) => Close());
             _groupList.SelectedIndexChanged += (s, e) => ShowMembers();
             _memberList.SelectedIndexChanged += (s, e) => ShowMember();
             Load += (s, e) =>
@@ -46,7 +46,7 @@ namespace SELVARIA.DalroVo.Groups
 
         private void AddButton(string name, string text, int left, int top, EventHandler click)
         {
-            var button = new Button { Name = name, Text = text, Left = left, Top = top, Width = 86 };
+            var button = new Button { Name = name, Text = text, Left = left, Top = top, Width = 100 };
             button.Click += click;
             Controls.Add(button);
         }
