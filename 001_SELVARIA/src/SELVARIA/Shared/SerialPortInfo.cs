@@ -3,7 +3,7 @@ using System.Linq;
 namespace SELVARIA.Shared
 {
     /// <summary>
-    /// A serial port of this machine, shown by its name.
+    /// A serial port of this machine; Name is what the port list shows.
     /// </summary>
     public sealed class SerialPortInfo
     {
@@ -22,11 +22,6 @@ namespace SELVARIA.Shared
         public static SerialPortInfo[] GetSerialPortsInfo()
         {
             return GetPortNames().Select(n => new SerialPortInfo(n)).ToArray();
-        }
-
-        public override string ToString()
-        {
-            return Name;
         }
     }
 }
