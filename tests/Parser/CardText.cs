@@ -45,7 +45,7 @@ namespace SELVARIA.Tests.Parser
         {
             return "IDUS3ABCD" + isSponsor + name.PadRight(27) + "1234567890" + "00" + "04JUL1985" + "510180BROBLU" +
                 "YYYYY" + "01JAN2020" + "01JAN2030" + "DD2   " + "01JAN2022" + "01JAN2030" + "AN" + "ACT" + "N" +
-                "LT    " + "O3  " + "IIIAB+";
+                "LT    " + "O3  " + "IIIO+ ";
         }
 
         /// <summary>A health card stripe: IIN and number, name, expiry YYMM, "799", sex, birth date, issue date.</summary>

@@ -131,11 +131,17 @@ namespace SELVARIA.Tests.Parser
             Assert.Equal("JOHN", sponsor.FirstName);
             Assert.Equal("SAMPLE", sponsor.LastName);
             Assert.Equal("5'10\"", sponsor.Height);
+            // The blood type "O+ " ends the record, so its trailing space is trimmed from the scan.
+            Assert.Equal(new DateTime(1985, 7, 4), sponsor.Birthdate);
+            Assert.Equal(new DateTime(2030, 1, 1), sponsor.ExpirationDate);
+            Assert.Equal("180", sponsor.WeightLBS);
 
             var dependant = Parse(CardText.Cac("0", "SAMPLE JANE Q"), "Common Access Card v3");
             Assert.Equal("JANE", dependant.FirstName);
             Assert.Equal("SAMPLE", dependant.LastName);
             Assert.Equal("Q", dependant.MiddleName);
+            Assert.Equal(new DateTime(1985, 7, 4), dependant.Birthdate);
+            Assert.Equal(new DateTime(2022, 1, 1), dependant.IssueDate);
             Assert.Equal(ParserType.CommonAccessCard, dependant.ParserType);
         }
 

@@ -169,9 +169,9 @@ namespace SELVARIA.CAC
 
         protected virtual void ParseText()
         {
-            // Field data begins at character 9, after the header; the element sizes must add up to
-            // no more than the remaining length or Substring throws.
-            string data = _source.Substring(9, _source.Length - 9);
+            // Field data begins at character 9, after the header; it is padded to the element sizes,
+            // since the spaces that end the last field may have been trimmed from the scan.
+            string data = _source.Substring(9, _source.Length - 9).PadRight(_elements.Sum(e => e.Size));
             int offset = 0;
 
             foreach (Element el in _elements)
@@ -192,7 +192,7 @@ namespace SELVARIA.CAC
         }
 
         /// <summary>
-        /// Converts the date from 26JUL2012 to 26072012.
+        /// Converts the date from 26JUL2012 to 20120726.
         /// </summary>
         /// <param name="dt">The dt.</param>
         /// <returns></returns>
@@ -200,7 +200,7 @@ namespace SELVARIA.CAC
         {
             //26JUL2012
             string value;
-            // This expects a day in positions 0-1, for example "26JUL2012" gives "26072012"; an
+            // This expects a day in positions 0-1, for example "26JUL2012" gives "20120726"; an
             // unknown month code returns the text unchanged.
             string month = dt.Substring(2, 3);
             if (!_months.TryGetValue(month, out value))
@@ -209,9 +209,7 @@ namespace SELVARIA.CAC
             }
             else
             {
-                // Replace acts on every occurrence of the three letters, but in the expected
-                // format the month appears only once.
-                return dt.Replace(month, value);
+                return dt.Substring(5, 4) + value + dt.Substring(0, 2);
             }
         }
 

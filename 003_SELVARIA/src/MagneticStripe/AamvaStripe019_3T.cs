@@ -164,7 +164,7 @@ namespace SELVARIA.MagneticStripe
             }
           case "88":
             {
-              string datestr = yyyy + dd + 1;
+              string datestr = yyyy + dd + "01";
               if (DateTimeExtension.TryParseExact(datestr, "yyyyMMdd", null, DateTimeStyles.None, out bd))
               {
                 // Month 88: one month is added to the parsed date.
