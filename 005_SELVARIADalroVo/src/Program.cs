@@ -47,7 +47,7 @@ namespace SELVARIA.DalroVo
             {
                 splash.Controls.Add(new Label { Text = "DalroVo", Dock = DockStyle.Fill, ForeColor = Color.White, Font = new Font(FontFamily.GenericSansSerif, 24f), TextAlign = ContentAlignment.MiddleCenter });
                 splash.Show();
-                splash.Refresh();
+                Application.DoEvents();
                 Thread.Sleep(1500);
             }
         }
