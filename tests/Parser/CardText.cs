@@ -40,6 +40,10 @@ namespace SELVARIA.Tests.Parser
             ";6360230102123456=300719850704?\n" +
             "%0 43215      D NONE      NONE2508180BROBLU?";
 
+        /// <summary>An AAMVA 019 stripe: a separator between the IIN and the number; Arizona licence 123456789.</summary>
+        public const string Stripe019 =
+            "%AZPHOENIX^SAMPLE$JANE^100 TEST ROAD^?;636026=123456789=300719850704?%0 85001      D NONE      NONE2508180BROBLU?";
+
         /// <summary>A CAC v3 record: "IDUS3", four header characters, then the fixed-width fields.</summary>
         public static string Cac(string isSponsor, string name)
         {

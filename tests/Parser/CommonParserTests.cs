@@ -107,7 +107,7 @@ namespace SELVARIA.Tests.Parser
             Assert.Equal("85001-1234", card.PostalCode);
             Assert.Equal("D", card.ClassificationCode);
             // 019: a separator between the IIN and the number.
-            card = Parse("%AZPHOENIX^SAMPLE$JANE^100 TEST ROAD^?;636026=123456789=300719850704?%0 85001      D NONE      NONE2508180BROBLU?", "AAMVA DL/ID 2000");
+            card = Parse(CardText.Stripe019, "AAMVA DL/ID 2000");
             AssertHolder(card, "JANE", "SAMPLE", "123456789", "AZ", "Arizona", "USA");
             // 020.1: track 2 alone, the overflow digits first.
             card = Parse(";63601512345678=300719850704=9=?", "AAMVA DL/ID 2000");

@@ -109,7 +109,7 @@ namespace SELVARIA.Tests.Parser
             var endOfMonth = CommonParser.Parse(CardText.Stripe.Replace("=3007", "=3088")).IdentityCardPresenter;
             Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 8, 1), endOfMonth.ExpirationDate);
             // 019 stripe (a separator after the IIN), 88: the birth month is 07.
-            var stripe019 = CommonParser.Parse("%AZPHOENIX^SAMPLE$JANE^100 TEST ROAD^?;636026=123456789=308819850704?%0 85001      D NONE      NONE2508180BROBLU?").IdentityCardPresenter;
+            var stripe019 = CommonParser.Parse(CardText.Stripe019.Replace("=3007", "=3088")).IdentityCardPresenter;
             Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 8, 1), stripe019.ExpirationDate);
         }
     }
