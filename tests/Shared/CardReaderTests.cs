@@ -17,6 +17,9 @@ namespace SELVARIA.Tests.Shared
             {
                 Assert.True(reader.IsAvailable);
                 reader.Enabled = true;
+                // A scan read while nobody listens is dropped, and the reader lives on.
+                pair.Write(CardText.Stripe);
+                Thread.Sleep(800);
                 var results = new List<ICardReaderResult>();
                 reader.Loaded += result => { lock (results) results.Add(result); };
 

@@ -69,7 +69,7 @@ namespace SELVARIA.Tests.Shared
             Assert.Equal("Baud Rate", baud.DisplayName);
             Assert.True(baud.Converter.GetStandardValuesExclusive());
             Assert.Equal(new[] { 4800, 7200, 9600, 14400, 19200, 38400, 57600, 115200, 128000 }, baud.Converter.GetStandardValues().Cast<int>());
-            Assert.Equal(new[] { 4, 5, 6, 7, 8 }, TypeDescriptor.GetProperties(settings)["DataBits"].Converter.GetStandardValues().Cast<int>());
+            Assert.Equal(new[] { 5, 6, 7, 8 }, TypeDescriptor.GetProperties(settings)["DataBits"].Converter.GetStandardValues().Cast<int>());
         }
 
         enum Sample

@@ -57,7 +57,9 @@ namespace Shared
 
         protected void FireLoaded(ICardReaderResult data)
         {
-            _loaded(data);
+            var loaded = _loaded;
+            if (loaded != null)
+                loaded(data);
         }
     }
 
@@ -70,14 +72,19 @@ namespace Shared
         private static void TimerExpired(object instance)
         {
             var reader = (CardReader)instance;
+            string data = null;
 
-            if (reader._data.Length > 0)
+            lock (reader._data)
             {
-                var data = reader._data.ToString();
-                reader._data.Remove(0, reader._data.Length);
-
-                reader.FireLoaded(new CardReaderResult(data));
+                if (reader._data.Length > 0)
+                {
+                    data = reader._data.ToString();
+                    reader._data.Remove(0, reader._data.Length);
+                }
             }
+
+            if (data != null)
+                reader.FireLoaded(new CardReaderResult(data));
         }
 
         private readonly StringBuilder _data = new StringBuilder();
@@ -92,11 +99,18 @@ namespace Shared
             _timer.Change(TIMEOUT, Timeout.Infinite);
         }
 
+        /// <summary>Stops the timer for good; a reader's Dispose calls it.</summary>
+        protected void DisposeTimer()
+        {
+            _timer.Dispose();
+        }
+
         protected void Read(string text)
         {
             if (Enabled)
             {
-                _data.Append(text);
+                lock (_data)
+                    _data.Append(text);
                 Restart();
             }
         }

@@ -137,6 +137,7 @@ namespace SELVARIA.Shared
                 _connection.Dispose();
                 _connection = null;
             }
+            DisposeTimer();
         }
         #endregion
     }

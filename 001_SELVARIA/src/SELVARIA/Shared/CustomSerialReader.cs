@@ -1,12 +1,12 @@
 using System;
-using SELVARIA.IO.Ports;
+using System.IO.Ports;
 using Shared;
 
 namespace SELVARIA.Shared
 {
     public sealed class CustomSerialReader : SerialReader
     {
-        private SerialPort _serialPort;
+        private System.IO.Ports.SerialPort _serialPort;
         protected override bool IsOpen
         {
             get{ return _serialPort != null && _serialPort.IsOpen; }
@@ -18,7 +18,7 @@ namespace SELVARIA.Shared
 
         protected override void Open(String portName, SerialPortSettings portSettings)
         {
-            _serialPort = new SerialPort(portName);
+            _serialPort = new System.IO.Ports.SerialPort(portName);
             _serialPort.DataReceived += _serialPort_DataReceived;
             _serialPort.ErrorReceived += _serialPort_ErrorReceived;
             _serialPort.BaudRate = portSettings.BaudRate;
@@ -46,6 +46,7 @@ namespace SELVARIA.Shared
             {
                 _serialPort.Dispose(); _serialPort = null; 
             }
+            DisposeTimer();
         }
     }
 }

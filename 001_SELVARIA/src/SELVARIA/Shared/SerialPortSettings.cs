@@ -51,7 +51,7 @@ namespace SELVARIA.Shared
 
             public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
-                return new StandardValuesCollection(new[] {4, 5, 6, 7, 8});
+                return new StandardValuesCollection(new[] {5, 6, 7, 8});
             }
 
             public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
