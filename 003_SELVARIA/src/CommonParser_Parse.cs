@@ -46,6 +46,8 @@ namespace SELVARIA
                    select new ParserInfo(parser) { Priority = attr.Priority, Guid =new Guid(attr.Guid), Version = attr.Version, 
                    ParserType = attr.ParserType, CountryCode = attr.CountryCode, JC = attr.JC};
         }
+        // The readers are shared instances that keep each scan's fields, so parses run one at a time.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static ParserResult Parse(string scanned_text)
         {
             Contract.Requires(!String.IsNullOrEmpty(scanned_text),                   AamvaParserResources.TextCannotBeEmpty);
@@ -87,6 +89,7 @@ namespace SELVARIA
             }
             return null;
         }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static AamvaCard ParseCardOnly(string scanned_text)
         {
             Contract.Requires(!String.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);

@@ -157,7 +157,7 @@ namespace SELVARIA
 
         /// <summary>
         /// The list is built once per process from the readers in this assembly. Each instance is
-        /// shared by every call.
+        /// shared by every call, so the parse methods run one at a time.
         /// </summary>
         private static List<ParserInfo> _parsers = new List<ParserInfo>(FindParsers());
 
@@ -181,6 +181,7 @@ namespace SELVARIA
             _parsers.Sort();
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static ParserResult Parse(string scanned_text)
         {
             System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);
@@ -214,6 +215,7 @@ namespace SELVARIA
             return null;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static AamvaCard ParseCardOnly(string scanned_text)
         {
             System.Diagnostics.Contracts.Contract.Requires(!string.IsNullOrEmpty(scanned_text), AamvaParserResources.TextCannotBeEmpty);

@@ -522,14 +522,15 @@ namespace SELVARIA {
                             case 5:
                             case 6:
                             case 7:
-                            case 8:
-                                // Ranges 1 to 8 are 30 lb wide: range 1 gives 71-100, range 8
-                                // gives 281-310.
+                                // Ranges 1 to 7 are 30 lb wide: range 1 gives 71-100, range 7
+                                // gives 251-280.
                                 decimal a = (range - 1)*30 + 71,
                                         b = (range)*30 + 70;
                                 return String.Format("{0}-{1}", a, b);
+                            case 8:
+                                return "281-320";
                             case 9:
-                                return "320+";
+                                return "321+";
                         }
                     }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading;
 using SELVARIA;
 using Xunit;
 
@@ -39,6 +41,8 @@ namespace SELVARIA.Tests.Parser
                 Assert.Equal("AUSTIN", card.City);
                 Assert.Equal("78701", card.PostalCode);
                 Assert.Equal("Male", card.Gender);
+                // A mandatory element the card lacks is reported.
+                Assert.Contains("ClassificationCode", CommonParser.Parse(CardText.Pdf417(fileType, "636015", "01", CardText.Elements2000)).FailedFields);
             }
         }
 
@@ -55,6 +59,30 @@ namespace SELVARIA.Tests.Parser
                 Assert.Equal("Female", card.Gender);
                 Assert.Equal(new DateTime(2022, 7, 4), card.IssueDate);
             }
+
+            // 2009: its own element list, with every mandatory element.
+            var full = CardText.Elements2009.Concat(new[] { "DCAD", "DCBNONE", "DCDNONE", "DAYBLU", "DAU070 IN", "DCF0123456789", "DDEN", "DDFN", "DDGN" }).ToArray();
+            var complete = CommonParser.Parse(CardText.Pdf417("ANSI ", "636015", "0400", full));
+            Assert.Equal(new Guid("{993FE257-A571-49EB-930A-ECC590A5DFBB}"), complete.ParserId);
+            Assert.Contains("DocumentDiscriminator", complete.ParcedFields);
+            Assert.Empty(complete.FailedFields);
+        }
+
+        [Fact]
+        public void Pdf417_NonStandardHeaders()
+        {
+            // A one-digit version at 9 and a list of designators: the segment terminator is the
+            // fourth header character and ends the subfile.
+            var data = "DL" + string.Join("\n", CardText.Elements2000) + "\rZAZAXYZ\r";
+            var result = CommonParser.Parse("@\n\x1e\rAAMVA1000000117".Substring(0, 17) + "DL0027" + data.Length.ToString("0000") + data);
+            Assert.Equal(new Guid("{73322AF3-15AC-4ED3-9B2B-22B89C875FF4}"), result.ParserId);
+            Assert.Equal("78701", result.IdentityCardPresenter.PostalCode);
+            // "AAMVA36" with the designator's offset pointing at the subfile's "DL".
+            data = "DL" + string.Join("\n", "DAQ12345678", "DAASAMPLE,JOHN,Q", "DAG100 TEST ROAD", "DAIRALEIGH", "DAJNC", "DAK27601", "DBA2030-07-04", "DBB1985-07-04", "DBC1") + "\r";
+            result = CommonParser.Parse("@\n\x1e\rAAMVA36004001DL0027" + data.Length.ToString("0000") + data);
+            Assert.Equal(new Guid("{DB544DF4-FD5E-4c16-856D-1B169414EAEB}"), result.ParserId);
+            Assert.Equal("12345678", result.IdentityCardPresenter.LicenseNumber);
+            Assert.Equal(new DateTime(2030, 7, 4), result.IdentityCardPresenter.ExpirationDate);
         }
 
         [Fact]
@@ -74,6 +102,7 @@ namespace SELVARIA.Tests.Parser
             var card = Parse(text, "AAMVA DL/ID 2005");
             AssertHolder(card, "JOHN", "SAMPLE", "123456789", "AB", "Alberta", "CAN");
             Assert.Equal("CALGARY", card.City);
+            Assert.Contains("VehicleClass", CommonParser.Parse(text).FailedFields);
         }
 
         [Fact]
@@ -112,6 +141,39 @@ namespace SELVARIA.Tests.Parser
             // 020.1: track 2 alone, the overflow digits first.
             card = Parse(";63601512345678=300719850704=9=?", "AAMVA DL/ID 2000");
             AssertHolder(card, "", "", "912345678", "TX", "Texas", "USA");
+            // Each track in a "{!|n ... |!}" wrapper; track 2 keeps its start sentinel.
+            card = Parse("{!|1OHCOLUMBUS^SAMPLE$JANE$Q^100 TEST ROAD^?|!}{!|2;6360230102123456=300719850704?|!}{!|30 43215      D NONE      NONE2508180BROBLU?|!}", "AAMVA DL/ID 2000");
+            AssertHolder(card, "", "", "AB123456", "OH", "Ohio", "USA");
+            Assert.Equal("636023", card.IIN);
+            // The Ohio single track: no sentinels, a nine-digit postal code right after the dates.
+            card = Parse(OhioSingleTrack, "AAMVA DL/ID 2000");
+            AssertHolder(card, "", "", "AB123456", "OH", "Ohio", "USA");
+            Assert.Equal("43215-1234", card.PostalCode);
+            Assert.Equal("Blue", card.EyeColor);
+        }
+
+        const string OhioSingleTrack = "OHCOLUMBUS^SAMPLE$JANE$Q^100 TEST ROAD^6360230102123456=300719850704432151234  D NONE      NONE2508180BROBLU";
+
+        [Fact]
+        public void Stripe_ShortFixedPart_LeavesTheMissingFieldsOut()
+        {
+            // Tracks cut inside a field, as a reader trims trailing blanks: the fields before the
+            // cut are read, and the rest are left out.
+            foreach (var tail in new[] { 3, 10, 16, 20, 23, 26, 30 })
+            {
+                var card = Parse(OhioSingleTrack.Substring(0, OhioSingleTrack.Length - 31 + tail), "AAMVA DL/ID 2000");
+                Assert.Equal("AB123456", card.LicenseNumber);
+                Assert.Equal(tail >= 4 ? "D" : "", card.ClassificationCode);
+                Assert.Equal("", card.EyeColor);
+            }
+            var track3 = "%0 T2P1A1      5 NONE      NONE1175080BROBLU";
+            foreach (var length in new[] { 16, 26, 30, 31, 34, 37, 40, 43 })
+            {
+                var card = Parse("%ABCALGARY^SAMPLE$JOHN^100 TEST AVE SW^?;6044320123456789=300719850704?" + track3.Substring(0, length) + "?", "AAMVA DL/ID 2000 Canada");
+                Assert.Equal("0123456789", card.LicenseNumber);
+                Assert.Equal(length >= 17 ? "5" : "", card.ClassificationCode);
+                Assert.Equal("", card.EyeColor);
+            }
         }
 
         [Fact]
@@ -158,6 +220,26 @@ namespace SELVARIA.Tests.Parser
             Assert.Equal(new DateTime(2030, 7, 4), card.ExpirationDate);
             Assert.Equal(new DateTime(2022, 7, 4), card.IssueDate);
             Assert.Equal("Female", card.Gender);
+        }
+
+        [Fact]
+        public void Parse_FromTwoThreadsAtOnce_KeepsEachScanApart()
+        {
+            var john = CardText.HealthCard.Replace("SAMPLE/JANE Q", "OTHERS/JOHN Q");
+            var jane = CardText.Stripe019.Replace("JANE", "ANNA");
+            string error = null;
+            var threads = new[]
+            {
+                new Thread(() => { for (int i = 0; i < 200; i++) if (HealthCardParser.Parse(CardText.HealthCard).IdentityCardPresenter.FirstName != "JANE") error = "health card"; }),
+                new Thread(() => { for (int i = 0; i < 200; i++) if (HealthCardParser.Parse(john).IdentityCardPresenter.FirstName != "JOHN") error = "health card"; }),
+                new Thread(() => { for (int i = 0; i < 50; i++) if (CommonParser.Parse(CardText.Stripe).IdentityCardPresenter.FirstName != "JANE") error = "stripe"; }),
+                new Thread(() => { for (int i = 0; i < 50; i++) if (CommonParser.Parse(jane).IdentityCardPresenter.FirstName != "ANNA") error = "stripe"; }),
+            };
+            foreach (var thread in threads)
+                thread.Start();
+            foreach (var thread in threads)
+                thread.Join();
+            Assert.Null(error);
         }
 
         [Fact]

@@ -103,14 +103,16 @@ namespace SELVARIA.Tests.Parser
         [Fact]
         public void StripeExpiry_SpecialMonths()
         {
-            // 77: never expires; 88: the month after the birth month.
+            // 77: never expires; 88: the last day of the birth month.
             var never = CommonParser.Parse(CardText.Stripe.Replace("=3007", "=3077")).IdentityCardPresenter;
             Assert.Equal(DateTime.MaxValue.Date, never.ExpirationDate);
             var endOfMonth = CommonParser.Parse(CardText.Stripe.Replace("=3007", "=3088")).IdentityCardPresenter;
-            Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 8, 1), endOfMonth.ExpirationDate);
+            Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 7, 31), endOfMonth.ExpirationDate);
             // 019 stripe (a separator after the IIN), 88: the birth month is 07.
             var stripe019 = CommonParser.Parse(CardText.Stripe019.Replace("=3007", "=3088")).IdentityCardPresenter;
-            Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 8, 1), stripe019.ExpirationDate);
+            Assert.Equal(new DateTime(DateTime.Now.Year / 100 * 100 + 30, 7, 31), stripe019.ExpirationDate);
+            // A month that is no month and no code is a failed expiry date.
+            Assert.Contains("ExpirationDate", CommonParser.Parse(CardText.Stripe.Replace("=3007", "=3013")).FailedFields);
         }
     }
 }

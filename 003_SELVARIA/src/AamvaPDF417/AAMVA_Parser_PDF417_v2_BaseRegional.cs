@@ -51,6 +51,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string, string>();
 			fields_desc = new Dictionary<string, string>(); //to cache string descriptions
 			found_bar_codes = new Dictionary<string, string>();
+			_failed = new List<string>();
 			_fields.Add("SPEC", "AAMVA DL/ID 2000");
 
 			// This parser reads the normalized text, while the 2005 parsers read the scanned text.
@@ -99,8 +100,9 @@ namespace SELVARIA.AamvaPDF417
 		{
 			string value;
 			foreach(string fe_id in codes.Keys) {
-				// A data element with no entry in the codes map is skipped. _fields.Add throws if
-				// the named field already exists, for example when two codes map to one name.
+				// A data element missing from the card is skipped, or recorded as failed when
+				// mandatory. _fields.Add throws if the named field already exists, for example when
+				// two codes map to one name.
 				if (found_bar_codes.ContainsKey(fe_id))	 {
 					if (found_bar_codes.TryGetValue(fe_id,out value))
 					{
@@ -108,6 +110,8 @@ namespace SELVARIA.AamvaPDF417
 						_fields.Add(ndi_key, value);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[fe_id]);
 			}
 		}
 

@@ -14,10 +14,8 @@ namespace SELVARIA.AamvaPDF417
 
             Contract.Requires (header_length > 0);
 
-            // Both maps come from the 2D03 resource lists even though this base class is for
-            // version 4.
-            this.mandatory = DataElementMap (AamvaParserResources.Aamva2D03MandatoryElements);
-            this.optional = DataElementMap (AamvaParserResources.Aamva2D03OptionalElements);
+            this.mandatory = DataElementMap (AamvaParserResources.Aamva2D04MandatoryElements);
+            this.optional = DataElementMap (AamvaParserResources.Aamva2D04OptionalElements);
         }
 
         /// <summary>

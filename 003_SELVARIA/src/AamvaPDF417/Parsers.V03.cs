@@ -26,6 +26,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
             _fields.Add("SPEC", "AAMVA DL/ID 2005");
             this.source = normalizedText;
             var current_indent = Debug.IndentLevel;
@@ -79,6 +80,8 @@ namespace SELVARIA.AamvaPDF417
 
                     }
                 }
+                else if (mandatory)
+                    AddFailed(codes[key]);
             }
 
         }

@@ -25,6 +25,7 @@ namespace SELVARIA.AamvaPDF417
 			this._fields = new Dictionary<string, string>();
 			this.fields_desc = new Dictionary<string, string>();
 			this.found_bar_codes = new Dictionary<string, string>();
+			this._failed = new List<string>();
 
 			// "SPEC" names the layout that produced the result and is always the first key in the
 			// field list.
@@ -101,6 +102,8 @@ namespace SELVARIA.AamvaPDF417
 					var data_element = codes[code];
 					_fields.Add(data_element, value);
 				}
+				else if (mandatory)
+					AddFailed(codes[code]);
 			}
 		}
 

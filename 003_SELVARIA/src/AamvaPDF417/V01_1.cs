@@ -31,6 +31,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
 
             _fields.Add("SPEC", "AAMVA DL/ID 2000");
 
@@ -231,6 +232,8 @@ namespace SELVARIA.AamvaPDF417
                     // Add throws if two codes map to the same field name or a name already exists.
                     _fields.Add(name, value);
                 }
+                else if (mandatory)
+                    AddFailed(codes[key]);
             }
         }
 

@@ -118,6 +118,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
 
             _fields.Add("SPEC", "AAMVA DL/ID 2000");
 
@@ -248,6 +249,8 @@ namespace SELVARIA.AamvaPDF417
                     var name = codes[key];
                     _fields.Add(name, value);
                 }
+                else if (mandatory)
+                    AddFailed(codes[key]);
             }
         }
 

@@ -16,6 +16,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string, string>();
 			fields_desc = new Dictionary<string, string>(); //to cache string descriptions
 			found_bar_codes = new Dictionary<string, string>();
+			_failed = new List<string>();
 			_fields.Add("SPEC", "AAMVA DL/ID 2005");
 
 			// Parses the raw scanned text, not the normalized text, so the separators and padding
@@ -113,6 +114,8 @@ namespace SELVARIA.AamvaPDF417
 						_fields.Add(ndi_key, value);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[fe_id]);
 			}
 		}
 

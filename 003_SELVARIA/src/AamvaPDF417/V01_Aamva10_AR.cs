@@ -27,6 +27,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string, string>();
 			fields_desc = new Dictionary<string, string>();
 			found_bar_codes = new Dictionary<string, string>();
+			_failed = new List<string>();
 			_fields.Add("SPEC", "NON STANDARD PARTIALLY BASED ON AAMVA DL/ID 2000");
 			source = normalizedText;
 			int level = Debug.IndentLevel;
@@ -86,6 +87,8 @@ namespace SELVARIA.AamvaPDF417
 					// result null.
 					_fields.Add(field, value);
 				}
+				else if (mandatory)
+					AddFailed(codes[key]);
 			}
 		}
 
@@ -96,11 +99,11 @@ namespace SELVARIA.AamvaPDF417
 		{
 			Contract.Requires(source.Length > header_length);
 			Contract.EnsuresOnThrow<ParserException>(number_of_entries > 0);
-			// Header layout: '@', element separator, segment terminator, then "AAMVA" at index 4
-			// and a one-digit version at index 9.
+			// Header layout: '@', element separator, record separator, segment terminator, then
+			// "AAMVA" at index 4 and a one-digit version at index 9.
 			if (source[0] != '@') throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
 			data_element_separator = source[1];
-			segment_terminator = source[2];
+			segment_terminator = source[3];
 			file_type = source.Substring(4, 5);
 			if (file_type != "AAMVA")
 				throw new ParserException("Not AAMVA36");

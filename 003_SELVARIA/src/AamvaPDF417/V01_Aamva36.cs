@@ -26,6 +26,7 @@ namespace SELVARIA.AamvaPDF417
 			this._fields = new Dictionary<string, string>();
 			this.fields_desc = new Dictionary<string, string>();
 			this.found_bar_codes = new Dictionary<string, string>();
+			this._failed = new List<string>();
 
 			this._fields.Add("SPEC", "NON STANDARD PARTIALLY BASED ON AAMVA DL/ID 2000");
 			this.source = normalizedText;
@@ -95,6 +96,8 @@ namespace SELVARIA.AamvaPDF417
 					var data_element = codes[code];
 					_fields.Add(data_element, value);
 				}
+				else if (mandatory)
+					AddFailed(codes[code]);
 			}
 		}
 

@@ -21,6 +21,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string,string> ();
 			fields_desc = new Dictionary<string,string> ();
 			found_bar_codes = new Dictionary<string,string> ();
+			_failed = new List<string> ();
 
 			_fields.Add ("SPEC", "NON STANDARD PARTIALLY BASED ON AAMVA DL/ID 2000");
 
@@ -115,6 +116,8 @@ namespace SELVARIA.AamvaPDF417
 						this._fields.Add (k, val);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[key]);
 			}
         }
         

@@ -36,10 +36,13 @@ namespace SELVARIA.AamvaPDF417
 					start += 10;
 				}
 				
-				// The offset stored in the designator is read as zero-based and moved one
+				// An offset that is one short, landing on a digit of the designator, is moved one
 				// character further; the length is used as it is.
-				int subfile_start_pos = Convert.ToInt32 (source.Substring (start + 2, 4)) + 1;
+				int subfile_start_pos = Convert.ToInt32 (source.Substring (start + 2, 4));
 				int subfile_length = Convert.ToInt32 (source.Substring (start + 6, 4));
+				if (Char.IsDigit (source [subfile_start_pos])) {
+					subfile_start_pos += 1;
+				}
 				
 				// sometimes (Quebec) the lengths did not work
 				if (subfile_start_pos + subfile_length > source.Length) {
@@ -77,6 +80,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string,string> ();
 			fields_desc = new Dictionary<string,string> ();
 			found_bar_codes = new Dictionary<string,string> ();
+			_failed = new List<string> ();
 
 			_fields.Add ("SPEC", "NON STANDARD PARTIALLY BASED ON AAMVA DL/ID 2000");
 
@@ -175,6 +179,8 @@ namespace SELVARIA.AamvaPDF417
 						this._fields.Add (k, val);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[key]);
 			}
 
 		}

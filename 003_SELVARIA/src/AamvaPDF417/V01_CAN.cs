@@ -31,6 +31,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
             _fields.Add("SPEC", "AAMVA DL/ID 2003");
             source = normalizedText;
             // Saved so the indent level can be restored if a step throws mid-way.
@@ -73,8 +74,8 @@ namespace SELVARIA.AamvaPDF417
 
         /// <summary>
         /// Copies every found element whose code is in the map, under the map's column name. Codes
-        /// not found are skipped without calling AddFailed. A column name that repeats across the
-        /// mandatory and optional maps throws.
+        /// not found are skipped, and a mandatory one is recorded with AddFailed. A column name
+        /// that repeats across the mandatory and optional maps throws.
         /// </summary>
         void ParseFields(Dictionary<string, string> codes, bool mandatory)
         {
@@ -89,6 +90,8 @@ namespace SELVARIA.AamvaPDF417
 
                     _fields.Add(column_name, val);
                 }
+                else if (mandatory)
+                    AddFailed(codes[code]);
             }
         }
 

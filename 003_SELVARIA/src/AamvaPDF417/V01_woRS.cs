@@ -21,6 +21,7 @@ namespace SELVARIA.AamvaPDF417
             fields_desc = new Dictionary<string, string>();
 
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
 
             // The SPEC key is added before parsing, so every result counts it as a parsed field.
             _fields.Add("SPEC", "PARTIALLY AAMVA DL/ID 2000");
@@ -90,13 +91,15 @@ namespace SELVARIA.AamvaPDF417
             string data; string code;
             foreach (string k in codes.Keys)
             {
-                // Codes present in the barcode but not listed in codes are dropped. The mandatory
-                // flag has no effect on the outcome.
+                // Codes present in the barcode but not listed in codes are dropped; a missing
+                // mandatory code is recorded as failed.
                 if (found_bar_codes.ContainsKey(k) && (found_bar_codes.TryGetValue(k, out data)))
                 {
                     code = codes[k];
                     _fields.Add(code, data);
                 }
+                else if (mandatory)
+                    AddFailed(codes[k]);
             }
         }
         #endregion

@@ -15,6 +15,7 @@ namespace SELVARIA.AamvaPDF417
 			_fields = new Dictionary<string, string>();
 			fields_desc = new Dictionary<string, string>(); //to cache string descriptions
 			found_bar_codes = new Dictionary<string, string>();
+			_failed = new List<string>();
 			_fields.Add("SPEC", "AAMVA DL/ID 2005");
 
 			source = scannedText;
@@ -101,6 +102,8 @@ namespace SELVARIA.AamvaPDF417
 						_fields.Add(ndi_key, value);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[fe_id]);
 			}
 		}
 

@@ -33,6 +33,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string,string>();
             fields_desc = new Dictionary<string,string>();
             found_bar_codes = new Dictionary<string,string> ();
+            _failed = new List<string> ();
             
             _fields.Add("SPEC", "AAMVA DL/ID 2005");
 
@@ -150,6 +151,8 @@ namespace SELVARIA.AamvaPDF417
                         this._fields.Add (k, val);
                     }
                 }
+                else if (mandatory)
+                    AddFailed(codes[key]);
             }
         }
         

@@ -109,6 +109,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
+            _failed = new List<string>();
 
             _fields.Add("SPEC", "AAMVA DL/ID 2005");
 
@@ -164,12 +165,14 @@ namespace SELVARIA.AamvaPDF417
             foreach (string bc in codes.Keys)
             {
                 string sval;
-                // A code missing from the card is skipped silently in both passes.
+                // A code missing from the card is skipped, and recorded as failed when mandatory.
                 if (found_bar_codes.ContainsKey(bc) && found_bar_codes.TryGetValue(bc, out sval))
                 {
                     string name = codes[bc];
                     _fields.Add(name, sval);
                 }
+                else if (mandatory)
+                    AddFailed(codes[bc]);
             }
         }
 

@@ -56,6 +56,7 @@ namespace SELVARIA.AamvaPDF417
 			this._fields = new Dictionary<string, string>();
 			this.fields_desc = new Dictionary<string, string>();
 			this.found_bar_codes = new Dictionary<string, string>();
+			this._failed = new List<string>();
 
 			this._fields.Add("SPEC", "AAMVA DL/ID 2009");
 			this.source = normalizedText;
@@ -107,6 +108,8 @@ namespace SELVARIA.AamvaPDF417
 						_fields.Add(data_element, value);
 					}
 				}
+				else if (mandatory)
+					AddFailed(codes[code]);
 			}
 		}
 

@@ -30,7 +30,7 @@ namespace SELVARIA.AnsiD20
 			d.Add( "BL",  "Blue" );
 			d.Add( "BR",  "Brown" );
 			d.Add( "GY",  "Gray" );
-			d.Add( "VI",  "Viole" );
+			d.Add( "VI",  "Violet" );
 			
 			eyeColor = d;
 		}

@@ -62,8 +62,8 @@ namespace SELVARIA.CAC
                 ParseText();
                 if (IsSponsor() == false)
                 {
-                    // Non-sponsor cards return null so another parser can handle them; the indent
-                    // level is not restored on this path.
+                    // Non-sponsor cards return null so another parser can handle them.
+                    Debug.IndentLevel = level;
                     return null;
                 }
 

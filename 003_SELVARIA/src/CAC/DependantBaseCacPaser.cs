@@ -63,10 +63,10 @@ namespace SELVARIA.CAC
 
                 Debug.IndentLevel++;
                 ParseText();
-                // A sponsor record returns null, which leaves it to another parser; the indent
-                // level is not restored on this path.
+                // A sponsor record returns null, which leaves it to another parser.
                 if (IsSponsor())
                 {
+                    Debug.IndentLevel = indent;
                     return null;
                 }
 

@@ -130,9 +130,12 @@ namespace SELVARIA.HealthCard
                 var eday = match.Groups[4].Value;
 
                 // A zero year, zero month or month above 12 other than the "77", "88" and "99"
-                // codes below returns without adding the field or recording a failure.
+                // codes below is recorded as a failure.
                 if (Int32.Parse(month) == 0 || Int32.Parse(year) == 0 || Int32.Parse(month) > 12 && month != "77" && month != "88" && month != "99")
+                {
+                    AddFailed(AamvaFields.ExpirationDate);
                     return;
+                }
 
                 // The two-digit year takes the current century: read in 2024, "31" becomes "2031".
                 var century = DateTime.Now.Year / 100;
@@ -154,11 +157,12 @@ namespace SELVARIA.HealthCard
                         return;
                     case "88": // Last Day of Second Month
                         {
-                            // Builds year + birth month + "01", e.g. "2031"+"05"+"01" = "20310501".
+                            // Builds year + birth month + "01", e.g. "2031"+"05"+"01" = "20310501",
+                            // and takes the last day of that month, 20310531.
                             var dateStringEOBY = year + day + "01";
                             if (DateTimeExtension.TryParseExact(dateStringEOBY, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out val))
                             {
-                                val = val.AddMonths(1);
+                                val = val.AddMonths(1).AddDays(-1);
                                 _fields.Add(AamvaFields.ExpirationDate, val.ToString("yyyyMMdd"));
                             }
                             else
@@ -272,7 +276,7 @@ namespace SELVARIA.HealthCard
                 // Height is the three characters at offset 17 of the fixed part; a leading 1 or 2
                 // is read as centimetres, anything else as feet and inches. No failure is recorded
                 // when height is absent.
-                if (fixedPart.Length > 17)
+                if (fixedPart.Length >= 17 + 3)
                 {
                     var height = fixedPart.Substring(17, 3);
                     if (!string.IsNullOrEmpty(height) && ValidateHeigth(height))
@@ -293,7 +297,7 @@ namespace SELVARIA.HealthCard
             if (match.Success)
             {
                 var fixedPart = match.Groups["fixed"].Value;
-                if (fixedPart.Length > 20)
+                if (fixedPart.Length >= 20 + 3)
                 {
                     var weight = fixedPart.Substring(20, 3);
                     if (!string.IsNullOrEmpty(weight) && ValidateWeight(weight))

@@ -87,7 +87,7 @@ namespace SELVARIA.MagneticStripe
 
 		protected override void ParseGender()
 		{
-			if (_track3.Length >= 31)
+			if (_track3.Length >= 32)
 			{
 				var value = _track3[31].ToString().Trim();
 				if (!string.IsNullOrEmpty(value) && ValidateGender(value))
@@ -104,7 +104,7 @@ namespace SELVARIA.MagneticStripe
 		/// </summary>
 		protected override void ParseHeight()
 		{
-			if (_track3.Length >= 32)
+			if (_track3.Length >= 35)
 			{
 				// Track 3 offsets: class 15-16, restrictions 17-26, endorsements 27-30, gender 31,
 				// height 32-34, weight 35-37, hair 38-40, eyes 41-43.
@@ -117,7 +117,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseWeight()
 		{
-			if (_track3.Length >= 35)
+			if (_track3.Length >= 38)
 			{
 				var value = _track3.Substring(35, 3).Trim();
 				if (!string.IsNullOrEmpty(value) && ValidateWeight(value))
@@ -128,7 +128,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseEyeColor()
 		{
-			if (_track3.Length >= 41)
+			if (_track3.Length >= 44)
 			{
 				var value = _track3.Substring(41, 3).Trim();
 				if (!string.IsNullOrEmpty(value) && ValidateEyeColor(value))
@@ -139,7 +139,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseHairColor()
 		{
-			if (_track3.Length >= 38)
+			if (_track3.Length >= 41)
 			{
 				var value = _track3.Substring(38, 3).Trim();
 				if (!string.IsNullOrEmpty(value) && ValidateHairColor(value))
@@ -150,7 +150,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseEndorsements()
 		{
-			if (_track3.Length >= 27)
+			if (_track3.Length >= 31)
 			{
 				var value = _track3.Substring(27, 4).Trim();
 				if (!string.IsNullOrEmpty(value))
@@ -161,7 +161,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseRestrictions()
 		{
-			if (_track3.Length >= 17)
+			if (_track3.Length >= 27)
 			{
 				var value = _track3.Substring(17, 10).Trim();
 				if (!string.IsNullOrEmpty(value))
@@ -172,7 +172,7 @@ namespace SELVARIA.MagneticStripe
 		}
 		protected override void ParseClass()
 		{
-			if (_track3.Length >= 15)
+			if (_track3.Length >= 17)
 			{
 				var value = _track3.Substring(15, 2).Trim();
 				if (!string.IsNullOrEmpty(value))

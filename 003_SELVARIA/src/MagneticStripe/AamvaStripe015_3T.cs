@@ -81,7 +81,7 @@ namespace SELVARIA.MagneticStripe
 			if (match.Success)
 			{
 				var fixedData = match.Groups["fixed"].Value;
-				if (fixedData.Length > 1)
+				if (fixedData.Length > 2)
 				{
 					var value = fixedData.Substring(1, 2).Trim();
 					if (!string.IsNullOrEmpty(value))

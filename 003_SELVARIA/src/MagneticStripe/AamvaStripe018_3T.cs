@@ -58,11 +58,11 @@ namespace SELVARIA.MagneticStripe
 
 		protected override bool ValidateFormat(string[] tracks)
 		{
+			if (tracks.Length < 3 || tracks[1].Length < 5) return false;
 			// The IIN prefix "636" starts at index 2, after the header character.
 			if (tracks[1][0] != ';') return false;
 			if (tracks[1][2] != '6') return false;
 			if (tracks[1].Substring(2, 3) != "636") return false;
-			if (tracks.Length < 3) return false;
 			Match match = Regex.Match(tracks[0], @"^%[A-Za-z]{2}");
 			if (!match.Success) return false;
 			// "%B" followed by a digit is a bank card track 1, not a licence.

@@ -145,10 +145,10 @@ namespace SELVARIA.MagneticStripe
         var dd = match.Groups[3].Value;
         var ydd = match.Groups[4].Value; //alternative last day of the month
         var imm = int.Parse(mm);
-        // A zero month or year, or a month over 12 that is not 77, 88 or 99, returns without
-        // adding the field and without marking it failed.
+        // A zero month or year, or a month over 12 that is not 77, 88 or 99, is marked failed.
         if (imm == 0 || int.Parse(yyyy) == 0 || (imm > 12 && imm != 77 && imm != 88 && imm != 99))
         {
+          AddFailed(AamvaFields.ExpirationDate);
           return;
         }
         // Adds the current century, e.g. "27" in 2025 gives "2027".
@@ -167,8 +167,8 @@ namespace SELVARIA.MagneticStripe
               string datestr = yyyy + dd + "01";
               if (DateTimeExtension.TryParseExact(datestr, "yyyyMMdd", null, DateTimeStyles.None, out bd))
               {
-                // Month 88: one month is added to the parsed date.
-                bd = bd.AddMonths(1);
+                // Month 88: the last day of the birth month.
+                bd = bd.AddMonths(1).AddDays(-1);
                 _fields.Add(AamvaFields.ExpirationDate, bd.ToString("yyyyMMdd"));
                 return;
               }

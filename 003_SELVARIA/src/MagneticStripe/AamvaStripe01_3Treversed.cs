@@ -55,11 +55,11 @@ namespace SELVARIA.MagneticStripe
 
 		protected override bool ValidateFormat(string[] tracks)
 		{
+			if (tracks.Length < 3 || tracks[1].Length < 4) return false;
 			if (tracks[1][0] != ';') return false;
 			if (tracks[1][1] != '6') return false;
 			// Here the IIN follows ';' directly, so it starts at index 1.
 			if (tracks[1].Substring(1, 3) != "636") return false;
-			if (tracks.Length < 3) return false;
 			// The track 1 checks run on the last row, since that row is track 1 in this layout.
 			Match match = Regex.Match(tracks[2], @"^%[A-Za-z]{2}");
 			if (!match.Success) return false;

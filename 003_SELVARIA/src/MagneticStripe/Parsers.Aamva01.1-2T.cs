@@ -101,6 +101,7 @@ namespace SELVARIA.MagneticStripe
                     int.Parse(mm) == 0 ||
                     iMM > 12 && iMM != 77 && iMM != 88 && iMM != 99)
                 {
+                    AddFailed(AamvaFields.ExpirationDate);
                     return;
                 }
 
@@ -119,7 +120,8 @@ namespace SELVARIA.MagneticStripe
                         dat = string.Concat(mm, yy, "01");
                         if (DateTimeExtension.TryParseExact(dat, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out date))
                         {
-                            date = date.AddMonths(1);
+                            // The last day of the birth month.
+                            date = date.AddMonths(1).AddDays(-1);
                         }
                         else
                         {
@@ -164,8 +166,8 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                // The length test uses '>', so only the first character of the field is guaranteed
-                // to exist; a shorter tail makes Substring throw and the whole parse return null.
+                // Each length test makes sure the whole field exists, so a shorter tail only leaves
+                // the field out.
                 if (completeStr.Length > 12 + 6)
                 {
                     var gender = completeStr.Substring(12 + 6, 1).Trim();
@@ -188,7 +190,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 12 + 7)
+                if (completeStr.Length >= 12 + 7 + 3)
                 {
                     var height = completeStr.Substring(12 + 7, 3).Trim();
                     if (!string.IsNullOrEmpty(height) && ValidateHeigth(height))
@@ -207,7 +209,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 12 + 10)
+                if (completeStr.Length >= 12 + 10 + 3)
                 {
                     var weight = completeStr.Substring(12 + 10, 3).Trim();
                     if (!string.IsNullOrEmpty(weight) && ValidateWeight(weight))
@@ -227,7 +229,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 12 + 16)
+                if (completeStr.Length >= 12 + 16 + 3)
                 {
                     var eyeColor = completeStr.Substring(12 + 16, 3).Trim();
                     if (!string.IsNullOrEmpty(eyeColor) && ValidateEyeColor(eyeColor))
@@ -246,7 +248,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 12 + 13)
+                if (completeStr.Length >= 12 + 13 + 3)
                 {
                     var hairColor = completeStr.Substring(12 + 13, 3).Trim();
                     if (!string.IsNullOrEmpty(hairColor) && ValidateHairColor(hairColor))
@@ -266,7 +268,7 @@ namespace SELVARIA.MagneticStripe
 
                 // Endorsements are four characters at offset 14 of the fixed tail; when they are
                 // missing, no failure is recorded.
-                if (completeStr.Length > 2 + 12)
+                if (completeStr.Length >= 2 + 12 + 4)
                 {
                     var endorsements = completeStr.Substring(2 + 12, 4).Trim();
                     if (!string.IsNullOrEmpty(endorsements))
@@ -287,7 +289,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 4)
+                if (completeStr.Length >= 4 + 10)
                 {
                     // Restrictions are ten characters at offset 4 of the tail.
                     var restricctions = completeStr.Substring(4, 10).Trim();
@@ -308,7 +310,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var completeStr = match.Groups["fixed"].Value;
 
-                if (completeStr.Length > 2)
+                if (completeStr.Length >= 2 + 2)
                 {
                     // Class is two characters at offset 2 of the tail.
                     var classification = completeStr.Substring(2, 2).Trim();
@@ -357,9 +359,9 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParsePostalCode()
         {
-            // Up to two overflow digits, then five to nine postal digits; a nine-digit code is
-            // stored as ZIP+4, for example 432151234 becomes 43215-1234.
-            var regex = new Regex(@"\^\d{6}\d{1,13}=.{12}\d{0,2}(?<postalCode>\d{5,9})");
+            // Up to two overflow digits, as few as the postal code leaves, then five to nine postal
+            // digits; a nine-digit code is stored as ZIP+4, for example 432151234 becomes 43215-1234.
+            var regex = new Regex(@"\^\d{6}\d{1,13}=.{12}\d{0,2}?(?<postalCode>\d{5,9})");
             var match = regex.Match(_track1);
             if (match.Success)
             {

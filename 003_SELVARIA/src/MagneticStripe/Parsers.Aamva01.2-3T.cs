@@ -84,10 +84,10 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseExpirationDate()
         {
-            // Track 2 layout: six-digit IIN, one to thirteen licence digits, '=', then expiry and
+            // Track 2 layout: ';', six-digit IIN, one to thirteen licence digits, '=', then expiry and
             // birth digits. The first capture is named mm but holds the expiry year, and dd holds
             // the expiry month; yy and yyyy end up as the birth month and birth day.
-            var regex = new Regex(@"^\d{6}\d{1,13}=(\d{2})(\d{2})\d{4}(\d{2})(\d{2})");
+            var regex = new Regex(@"^;\d{6}\d{1,13}=(\d{2})(\d{2})\d{4}(\d{2})(\d{2})");
             var match = regex.Match(_track2);
             if (match.Success)
             {
@@ -97,13 +97,14 @@ namespace SELVARIA.MagneticStripe
                 var yyyy = match.Groups[4].Value;
 
                 // iMM is the expiry month; 77, 88 and 99 are special codes and anything else above
-                // 12 leaves the field unset without recording a failure.
+                // 12 is recorded as a failure.
                 var iMM = int.Parse(dd);
 
                 if (int.Parse(dd) == 0 ||
                     int.Parse(mm) == 0 ||
                     iMM > 12 && iMM != 77 && iMM != 88 && iMM != 99)
                 {
+                    AddFailed(AamvaFields.ExpirationDate);
                     return;
                 }
 
@@ -122,14 +123,14 @@ namespace SELVARIA.MagneticStripe
                     case "77": //Until Further Notice
                         _fields.Add(AamvaFields.ExpirationDate, DateTime.MaxValue.ToString("yyyyMMdd"));
                         return;
-                    // Code 88 builds the first of the birth month in the expiry year and moves one
-                    // month forward; with a year of "2025" and a birth month of "06", this gives
-                    // 20250701.
+                    // Code 88 builds the first of the birth month in the expiry year and takes the
+                    // last day of that month; with a year of "2025" and a birth month of "06", this
+                    // gives 20250630.
                     case "88":
                         dat = string.Concat(mm, yy, "01");
                         if (DateTimeExtension.TryParseExact(dat, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out date))
                         {
-                            date = date.AddMonths(1);
+                            date = date.AddMonths(1).AddDays(-1);
                         }
                         else
                         {
@@ -219,10 +220,9 @@ namespace SELVARIA.MagneticStripe
         }
         protected override void ParseGender()
         {
-            // Track 3 is read by fixed column offsets. Each length check guards only the start
-            // index, so a track that stops inside a field makes Substring throw, which fails the
-            // whole parse.
-            if (_track3.Length >= 17 + 12)
+            // Track 3 is read by fixed column offsets. Each length check makes sure the whole
+            // field exists, so a track that stops inside a field leaves that field out.
+            if (_track3.Length >= 17 + 12 + 1)
             {
                 var gender = _track3.Substring(17 + 12, 1).Trim();
 
@@ -238,7 +238,7 @@ namespace SELVARIA.MagneticStripe
         protected override void ParseHeight()
         {
             // Height is read from column 30 and three characters long.
-            if (_track3.Length >= 17 + 13)
+            if (_track3.Length >= 17 + 13 + 3)
             {
                 var height = _track3.Substring(17 + 13, 3).Trim();
                 if (!string.IsNullOrEmpty(height) && ValidateHeigth(height))
@@ -249,7 +249,7 @@ namespace SELVARIA.MagneticStripe
         }
         protected override void ParseWeight()
         {
-            if (_track3.Length >= 17 + 16)
+            if (_track3.Length >= 17 + 16 + 3)
             {
                 var weight = _track3.Substring(17 + 16, 3).Trim();
                 if (!string.IsNullOrEmpty(weight) && ValidateWeight(weight))
@@ -261,7 +261,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseEyeColor()
         {
-            if (_track3.Length >= 17 + 22)
+            if (_track3.Length >= 17 + 22 + 3)
             {
                 var eyeColor = _track3.Substring(17 + 22, 3).Trim();
                 if (!string.IsNullOrEmpty(eyeColor) && ValidateEyeColor(eyeColor))
@@ -273,7 +273,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseHairColor()
         {
-            if (_track3.Length >= 17 + 19)
+            if (_track3.Length >= 17 + 19 + 3)
             {
                 var hairColor = _track3.Substring(17 + 19, 3).Trim();
                 if (!string.IsNullOrEmpty(hairColor) && ValidateHairColor(hairColor))
@@ -286,7 +286,7 @@ namespace SELVARIA.MagneticStripe
         protected override void ParseEndorsements()
         {
             // Endorsements are four characters from column 25.
-            if (_track3.Length >= 8 + 17)
+            if (_track3.Length >= 8 + 17 + 4)
             {
                 var endorsements = _track3.Substring(8 + 17, 4).Trim();
                 if (!string.IsNullOrEmpty(endorsements))
@@ -301,7 +301,7 @@ namespace SELVARIA.MagneticStripe
         protected override void ParseClass()
         {
             // Class is two characters from column 13.
-            if (_track3.Length >= 12 + 1)
+            if (_track3.Length >= 12 + 1 + 2)
             {
                 var classification = _track3.Substring(12 + 1, 2).Trim();
 
@@ -317,7 +317,7 @@ namespace SELVARIA.MagneticStripe
         protected override void ParseRestrictions()
         {
             // Restrictions are ten characters from column 15.
-            if (_track3.Length >= 15)
+            if (_track3.Length >= 15 + 10)
             {
                 var restricctions = _track3.Substring(15, 10).Trim();
 
@@ -336,7 +336,7 @@ namespace SELVARIA.MagneticStripe
             {
                 // The licence number is the digits before '=' plus up to five overflow digits
                 // found twelve characters after it.
-                var regex = new Regex(@"^\d{6}(\d{1,13})=.{12}(\d{0,5})");
+                var regex = new Regex(@"^;\d{6}(\d{1,13})=.{12}(\d{0,5})");
                 var match = regex.Match(_track2);
                 if (match.Success)
                 {
@@ -361,7 +361,7 @@ namespace SELVARIA.MagneticStripe
         }
         protected override void ParseIIN()
         {
-            var regex = new Regex(@"^(\d{6})\d{1,13}=");
+            var regex = new Regex(@"^;(\d{6})\d{1,13}=");
             var match = regex.Match(_track2);
             if (match.Success)
             {
@@ -383,7 +383,7 @@ namespace SELVARIA.MagneticStripe
             // A list of patterns tried in order; the first match ends the search even when no date
             // can be parsed from it. The birth year is taken from four digits, so no century is
             // guessed.
-            regexList.Add(@"^\d{6}\d{1,13}=\d{2}(?<emm>\d{2})(?<yyyy>\d{4})(?<mm>\d{2})(?<dd>\d{2})");
+            regexList.Add(@"^;\d{6}\d{1,13}=\d{2}(?<emm>\d{2})(?<yyyy>\d{4})(?<mm>\d{2})(?<dd>\d{2})");
             foreach (var myRegex in regexList)
             {
                 regex = new Regex(myRegex);
