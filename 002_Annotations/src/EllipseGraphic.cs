@@ -53,10 +53,12 @@ namespace Annotations
             Rectangle drawRectangle = new Rectangle(X, Y, Width, Height);
             if (Fill)
             {
-                g.FillEllipse(new SolidBrush(FillColor), drawRectangle);
+                using (SolidBrush fillBrush = new SolidBrush(FillColor))
+                    g.FillEllipse(fillBrush, drawRectangle);
             }
-            Pen drawPen = new Pen(LineColor, LineWidth);
-            g.DrawEllipse(drawPen, drawRectangle);
+            using (Pen drawPen = new Pen(LineColor, LineWidth))
+                g.DrawEllipse(drawPen, drawRectangle);
+            mx.Dispose();
             g.EndContainer(gContainer);
         }
     }

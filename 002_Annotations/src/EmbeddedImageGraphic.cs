@@ -84,6 +84,7 @@ namespace Annotations
                 }
                 g.DrawImage(m_Image, X, Y, Width, Height);
             }
+            mx.Dispose();
             g.EndContainer(gContainer);
         }
     }

@@ -41,13 +41,15 @@ namespace Annotations
 		/// </summary>
 		public override bool HitTest(Point pt)
 		{
-			GraphicsPath hitPath = new GraphicsPath();
-			Matrix mx = new Matrix();
-			Pen hitPen = new Pen(LineColor, LineWidth);
-			hitPath.AddLine(X, Y, checked(X + Width), checked(Y + Height));
-			mx.RotateAt(Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
-			hitPath.Transform(mx);
-			return hitPath.IsOutlineVisible(pt, hitPen);
+			using (GraphicsPath hitPath = new GraphicsPath())
+			using (Matrix mx = new Matrix())
+			using (Pen hitPen = new Pen(LineColor, LineWidth))
+			{
+				hitPath.AddLine(X, Y, checked(X + Width), checked(Y + Height));
+				mx.RotateAt(Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+				hitPath.Transform(mx);
+				return hitPath.IsOutlineVisible(pt, hitPen);
+			}
 		}
 
 		public Point GetStartPosition()
@@ -85,8 +87,9 @@ namespace Annotations
 				mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
 				g.Transform = mx;
 			}
-			Pen drawPen = new Pen(LineColor, LineWidth);
-			g.DrawLine(drawPen, X, Y, checked(X + Width), checked(Y + Height));
+			using (Pen drawPen = new Pen(LineColor, LineWidth))
+				g.DrawLine(drawPen, X, Y, checked(X + Width), checked(Y + Height));
+			mx.Dispose();
 			g.EndContainer(gContainer);
 		}
 	}

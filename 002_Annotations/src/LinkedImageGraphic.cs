@@ -80,6 +80,10 @@ namespace Annotations
 				if (Operators.CompareString(value, m_ImagePath, false) != 0)
 				{
 					m_ImagePath = value;
+					if (m_Image != null)
+					{
+						m_Image.Dispose();
+					}
 					m_Image = null;
 				}
 			}
@@ -109,6 +113,7 @@ namespace Annotations
 				}
 				g.DrawImage(initialImage, X, Y, Width, Height);
 			}
+			mx.Dispose();
 			g.EndContainer(gContainer);
 		}
 	}

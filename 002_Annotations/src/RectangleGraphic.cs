@@ -53,10 +53,12 @@ namespace Annotations
             Rectangle drawRectangle = new Rectangle(X, Y, Width, Height);
             if (Fill)
             {
-                g.FillRectangle(new SolidBrush(FillColor), drawRectangle);
+                using (SolidBrush fillBrush = new SolidBrush(FillColor))
+                    g.FillRectangle(fillBrush, drawRectangle);
             }
-            Pen drawPen = new Pen(LineColor, LineWidth);
-            g.DrawRectangle(drawPen, drawRectangle);
+            using (Pen drawPen = new Pen(LineColor, LineWidth))
+                g.DrawRectangle(drawPen, drawRectangle);
+            mx.Dispose();
             g.EndContainer(gContainer);
         }
     }

@@ -91,14 +91,17 @@ namespace Annotations
                 SizeF strSize = g.MeasureString(m_Text, m_Font);
                 Width = checked((int)Math.Round(strSize.Width));
                 Height = checked((int)Math.Round(strSize.Height));
-                g.DrawString(m_Text, m_Font, new SolidBrush(m_Color), (float)X, (float)Y);
+                using (SolidBrush textBrush = new SolidBrush(m_Color))
+                    g.DrawString(m_Text, m_Font, textBrush, (float)X, (float)Y);
             }
             else
             {
                 // With a fixed size, the text wraps within the box and is clipped to it.
                 RectangleF drawRectangle = new RectangleF((float)X, (float)Y, (float)Width, (float)Height);
-                g.DrawString(m_Text, m_Font, new SolidBrush(m_Color), drawRectangle);
+                using (SolidBrush textBrush = new SolidBrush(m_Color))
+                    g.DrawString(m_Text, m_Font, textBrush, drawRectangle);
             }
+            mx.Dispose();
             g.EndContainer(gContainer);
         }
     }
