@@ -20,6 +20,8 @@ namespace SELVARIA.DalroVo
 				}
 				catch (System.Runtime.InteropServices.ExternalException)
 				{
+					// An image that cannot be encoded is not stored as an empty one.
+					throw;
 				}
 
 				// MemoryStream.ToArray still works after Close.

@@ -39,6 +39,7 @@ namespace SELVARIA.UICommands
                 cfg.DelayReady = sn.Number;
                 cfg.Save();
             }
+            sn.Dispose();
         }
     }
 

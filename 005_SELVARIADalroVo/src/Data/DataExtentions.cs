@@ -21,7 +21,7 @@ namespace SELVARIA.DalroVo.Data
 			foreach (T rec in varlist)
 			{
 				// Columns come from the first record's runtime type. Later records are read with
-				// those same properties.
+				// those same properties; one a record's type lacks stays empty.
 				if (oProps == null)
 				{
 					oProps = rec.GetType().GetProperties();
@@ -45,7 +45,7 @@ namespace SELVARIA.DalroVo.Data
 				{
 					// Null values are stored as DBNull, which is how DataTable marks a missing
 					// value.
-					dr[pi.Name] = pi.GetValue(rec, null) == null ? System.DBNull.Value : pi.GetValue(rec, null);
+					dr[pi.Name] = !pi.DeclaringType.IsInstanceOfType(rec) || pi.GetValue(rec, null) == null ? System.DBNull.Value : pi.GetValue(rec, null);
 				}
 
 				dtReturn.Rows.Add(dr);
