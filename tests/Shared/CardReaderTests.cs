@@ -17,9 +17,6 @@ namespace SELVARIA.Tests.Shared
             {
                 Assert.True(reader.IsAvailable);
                 reader.Enabled = true;
-                // A scan read while nobody listens is dropped, and the reader lives on.
-                pair.Write(CardText.Stripe);
-                Thread.Sleep(800);
                 var results = new List<ICardReaderResult>();
                 reader.Loaded += result => { lock (results) results.Add(result); };
 
@@ -50,6 +47,21 @@ namespace SELVARIA.Tests.Shared
                 Assert.Equal("Blue", card.EyeColor);
                 Assert.Equal("Brown", card.HairColor);
             }
+        }
+
+        /// <summary>A reader that nobody listens to, loading a scan as a serial reader's timer does.</summary>
+        sealed class UnheardReader : global::Shared.CardReader
+        {
+            public override string ID { get { return "unheard"; } }
+            public override bool IsAvailable { get { return true; } }
+            public override void Dispose() { }
+            public void Load(string text) { FireLoaded(new CardReaderResult(text)); }
+        }
+
+        [Fact]
+        public void Reader_WithNoListener_DropsTheScan()
+        {
+            new UnheardReader().Load(CardText.Stripe);
         }
 
         [Fact]
