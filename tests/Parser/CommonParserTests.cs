@@ -76,7 +76,7 @@ namespace SELVARIA.Tests.Parser
             var data = "DL" + string.Join("\n", CardText.Elements2000) + "\rZAZAXYZ\r";
             var result = CommonParser.Parse("@\n\x1e\rAAMVA1000000117".Substring(0, 17) + "DL0027" + data.Length.ToString("0000") + data);
             Assert.Equal(new Guid("{73322AF3-15AC-4ED3-9B2B-22B89C875FF4}"), result.ParserId);
-            Assert.Equal("78701", result.IdentityCardPresenter.PostalCode);
+            Assert.Equal(new DateTime(2022, 7, 4), result.IdentityCardPresenter.IssueDate);
             // "AAMVA36" with the designator's offset pointing at the subfile's "DL".
             data = "DL" + string.Join("\n", "DAQ12345678", "DAASAMPLE,JOHN,Q", "DAG100 TEST ROAD", "DAIRALEIGH", "DAJNC", "DAK27601", "DBA2030-07-04", "DBB1985-07-04", "DBC1") + "\r";
             result = CommonParser.Parse("@\n\x1e\rAAMVA36004001DL0027" + data.Length.ToString("0000") + data);
