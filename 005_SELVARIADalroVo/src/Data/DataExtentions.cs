@@ -21,7 +21,7 @@ namespace SELVARIA.DalroVo.Data
 			foreach (T rec in varlist)
 			{
 				// Columns come from the first record's runtime type. Later records are read with
-				// those same properties; one a record's type lacks stays empty.
+				// those same properties; one that a record's type lacks is left empty.
 				if (oProps == null)
 				{
 					oProps = rec.GetType().GetProperties();
