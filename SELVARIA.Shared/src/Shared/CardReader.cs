@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using SELVARIA.Shared;
-using SELVARIA.Shared.Cryptography;
-using SELVARIA.Shared.Utils;
-using Shared;
 
 namespace Shared
 {
@@ -19,34 +15,7 @@ namespace Shared
 
         public abstract void Dispose();
 
-        private LoadedEventHandler _loaded;
-        public virtual event LoadedEventHandler Loaded
-        {
-            add
-            {
-                LoadedEventHandler handler;
-                LoadedEventHandler prevHandler;
-
-                do
-                {
-                    prevHandler = _loaded;
-                    var newHandler = (LoadedEventHandler)Delegate.Combine(prevHandler, value);
-                    handler = Interlocked.CompareExchange(ref _loaded, newHandler, prevHandler);
-                } while (handler != prevHandler);
-            }
-            remove
-            {
-                LoadedEventHandler handler;
-                LoadedEventHandler prevHandler;
-
-                do
-                {
-                    prevHandler = _loaded;
-                    var newHandler = (LoadedEventHandler)Delegate.Remove(prevHandler, value);
-                    handler = Interlocked.CompareExchange(ref _loaded, newHandler, prevHandler);
-                } while (handler != prevHandler);
-            }
-        }
+        public virtual event LoadedEventHandler Loaded;
 
         public virtual bool Enabled { get; set; }
 
@@ -57,7 +26,7 @@ namespace Shared
 
         protected void FireLoaded(ICardReaderResult data)
         {
-            var loaded = _loaded;
+            var loaded = Loaded;
             if (loaded != null)
                 loaded(data);
         }
@@ -177,7 +146,7 @@ namespace Shared
 
         protected void ProcessErrorReceive(params object[] info)
         {
-            var sb = new System.Text.StringBuilder();
+            var sb = new StringBuilder();
 
             sb.Append("Serial port error received.");
             if (info != null && info.Length > 0)

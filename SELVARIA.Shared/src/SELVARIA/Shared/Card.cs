@@ -44,9 +44,9 @@ namespace SELVARIA.Shared {
                     // Splits on single spaces and caches the first word. Split always returns at
                     // least one element, so an empty FullName leaves LastName empty. A later
                     // FullName change does not refresh a part already cached.
-                    string[] rectitle = FullName.Split(' ');
-                    if (rectitle.Length > 0) {
-                        _lastName = rectitle[0];
+                    string[] nameParts = FullName.Split(' ');
+                    if (nameParts.Length > 0) {
+                        _lastName = nameParts[0];
                     }
                 }
 
@@ -61,9 +61,9 @@ namespace SELVARIA.Shared {
         public string FirstName {
             get {
                 if (string.IsNullOrEmpty(_firstName)) {
-                    string[] rectitle = FullName.Split(' ');
-                    if (rectitle.Length > 1) {
-                        _firstName = rectitle[1];
+                    string[] nameParts = FullName.Split(' ');
+                    if (nameParts.Length > 1) {
+                        _firstName = nameParts[1];
                     }
                 }
 
@@ -120,11 +120,11 @@ namespace SELVARIA.Shared {
         public string MiddleName {
             get {
                 if (string.IsNullOrEmpty(_middleName)) {
-                    string[] rectitle = FullName.Split(' ');
-                    if (rectitle.Length > 2) {
+                    string[] nameParts = FullName.Split(' ');
+                    if (nameParts.Length > 2) {
                         // Everything after the second word lands here: "X Y Z W" gives middle name
                         // "Z W".
-                        _middleName = string.Join(" ", rectitle.Skip(2).ToArray());
+                        _middleName = string.Join(" ", nameParts.Skip(2).ToArray());
                     }
                 }
 

@@ -1,10 +1,5 @@
 using System;
-using System.IO.Ports;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 using CommStudio.Connections;
-using Microsoft.Win32.SafeHandles;
-using SELVARIA.Shared;
 
 namespace SELVARIA.Shared
 {
@@ -44,8 +39,8 @@ namespace SELVARIA.Shared
             _connection = new SerialConnection();
             // Handlers are attached before Open so data or errors raised straight after opening
             // are not missed.
-            _connection.DataAvailable += new CommStudio.Connections.Connection.DataAvailableEventHandler(_connection_DataAvailable);
-            _connection.DeviceError += new CommStudio.Connections.Connection.DeviceErrorEventHandler(_connection_DeviceError);
+            _connection.DataAvailable += _connection_DataAvailable;
+            _connection.DeviceError += _connection_DeviceError;
 
             _connection.Options = new SerialOptions(portName, portSettings.BaudRate, 
                 TranslateParity(portSettings.Parity), portSettings.DataBits,
@@ -112,9 +107,9 @@ namespace SELVARIA.Shared
 
         #region Event Handlers
 
-        private void _connection_DeviceError(object sender, CommStudio.Connections.Connection.CommErrorEventArgs e)
+        private void _connection_DeviceError(object sender, Connection.CommErrorEventArgs e)
         {
-            ProcessErrorReceive(new object[] { e.Message });
+            ProcessErrorReceive(e.Message);
         }
 
         private void _connection_DataAvailable(object sender, EventArgs e)
