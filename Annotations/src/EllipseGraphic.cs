@@ -22,13 +22,13 @@ namespace Annotations
             AutoSize = false;
         }
 
-        public EllipseGraphic(Point graphicPosition, float Rotation) : this()
+        public EllipseGraphic(Point graphicPosition, float rotation) : this()
         {
             SetPosition(graphicPosition);
-            this.Rotation = Rotation;
+            Rotation = rotation;
         }
 
-        public EllipseGraphic(Point graphicPosition, Size graphicSize, float Rotation) : this(graphicPosition, Rotation)
+        public EllipseGraphic(Point graphicPosition, Size graphicSize, float rotation) : this(graphicPosition, rotation)
         {
             SetSize(graphicSize);
             AutoSize = false;
@@ -45,7 +45,7 @@ namespace Annotations
             {
                 // The container restores the transform, so this rotation does not carry over to
                 // other graphics.
-                mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+                mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
                 g.Transform = mx;
             }
             // The ellipse fills the bounding box given by the position and size, with rotation

@@ -31,12 +31,12 @@ namespace Annotations
             AutoSize = false;
         }
 
-        public EmbeddedImageGraphic(Point graphicPosition, float Rotation, Image startingImage) : this(graphicPosition, startingImage)
+        public EmbeddedImageGraphic(Point graphicPosition, float rotation, Image startingImage) : this(graphicPosition, startingImage)
         {
-            this.Rotation = Rotation;
+            Rotation = rotation;
         }
 
-        public EmbeddedImageGraphic(Point graphicPosition, Size graphicSize, float Rotation, Image startingImage) : this(graphicPosition, Rotation, startingImage)
+        public EmbeddedImageGraphic(Point graphicPosition, Size graphicSize, float rotation, Image startingImage) : this(graphicPosition, rotation, startingImage)
         {
             SetSize(graphicSize);
             AutoSize = false;
@@ -67,7 +67,7 @@ namespace Annotations
             {
                 // The rotation pivots on the top-left corner; BeginContainer and EndContainer undo
                 // it for later drawing.
-                mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+                mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
                 g.Transform = mx;
             }
             // With no image, nothing is drawn and the size is left unchanged.

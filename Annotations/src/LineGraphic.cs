@@ -46,7 +46,7 @@ namespace Annotations
 			using (Pen hitPen = new Pen(LineColor, LineWidth))
 			{
 				hitPath.AddLine(X, Y, checked(X + Width), checked(Y + Height));
-				mx.RotateAt(Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+				mx.RotateAt(Rotation, new PointF(X, Y), MatrixOrder.Append);
 				hitPath.Transform(mx);
 				return hitPath.IsOutlineVisible(pt, hitPen);
 			}
@@ -57,9 +57,9 @@ namespace Annotations
 			return GetPosition();
 		}
 
-		public void SetStartPosition(Point Value)
+		public void SetStartPosition(Point value)
 		{
-			SetPosition(Value);
+			SetPosition(value);
 		}
 
 		public Point GetEndPosition()
@@ -70,12 +70,12 @@ namespace Annotations
 			return p;
 		}
 
-		public void SetEndPosition(Point Value)
+		public void SetEndPosition(Point value)
 		{
 			// Moving the start point later does not keep the end point in place, because the end
 			// is stored relative to the start.
-			m_Size.Width = checked(Value.X - m_Position.X);
-			m_Size.Height = checked(Value.Y - m_Position.Y);
+			m_Size.Width = checked(value.X - m_Position.X);
+			m_Size.Height = checked(value.Y - m_Position.Y);
 		}
 
 		public override void Draw(Graphics g)
@@ -84,7 +84,7 @@ namespace Annotations
 			Matrix mx = g.Transform;
 			if (m_Rotation != 0f)
 			{
-				mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+				mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
 				g.Transform = mx;
 			}
 			using (Pen drawPen = new Pen(LineColor, LineWidth))

@@ -1,4 +1,3 @@
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -20,24 +19,24 @@ namespace Annotations
 		{
 		}
 
-		public LinkedImageGraphic(Point graphicPosition, string ImagePath) : this()
+		public LinkedImageGraphic(Point graphicPosition, string imagePath) : this()
 		{
 			SetPosition(graphicPosition);
-			this.ImagePath = ImagePath;
+			ImagePath = imagePath;
 		}
 
-		public LinkedImageGraphic(Point graphicPosition, Size graphicSize, string ImagePath) : this(graphicPosition, ImagePath)
+		public LinkedImageGraphic(Point graphicPosition, Size graphicSize, string imagePath) : this(graphicPosition, imagePath)
 		{
 			SetSize(graphicSize);
 			AutoSize = false;
 		}
 
-		public LinkedImageGraphic(Point graphicPosition, float Rotation, string ImagePath) : this(graphicPosition, ImagePath)
+		public LinkedImageGraphic(Point graphicPosition, float rotation, string imagePath) : this(graphicPosition, imagePath)
 		{
-			this.Rotation = Rotation;
+			Rotation = rotation;
 		}
 
-		public LinkedImageGraphic(Point graphicPosition, Size graphicSize, float Rotation, string ImagePath) : this(graphicPosition, Rotation, ImagePath)
+		public LinkedImageGraphic(Point graphicPosition, Size graphicSize, float rotation, string imagePath) : this(graphicPosition, rotation, imagePath)
 		{
 			SetSize(graphicSize);
 			AutoSize = false;
@@ -49,22 +48,18 @@ namespace Annotations
 		/// </summary>
 		public override Image GetImage()
 		{
-			Image result;
 			try
 			{
 				if (m_Image == null)
 				{
 					m_Image = new Bitmap(m_ImagePath);
 				}
-				result = m_Image;
+				return m_Image;
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(ex);
-				result = null;
-				ProjectData.ClearProjectError();
+				return null;
 			}
-			return result;
 		}
 
 		public string ImagePath
@@ -76,8 +71,8 @@ namespace Annotations
 			set
 			{
 				// Only a changed path clears the cached bitmap, so setting the same path again
-				// does not force a reload.
-				if (Operators.CompareString(value, m_ImagePath, false) != 0)
+				// does not force a reload; null and an empty path count as the same.
+				if ((value ?? "") != (m_ImagePath ?? ""))
 				{
 					m_ImagePath = value;
 					if (m_Image != null)
@@ -96,22 +91,22 @@ namespace Annotations
 			{
 				// The rotation pivots on the top-left corner and is appended to the existing
 				// transform; the container restores the transform afterwards.
-				mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+				mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
 				g.Transform = mx;
 			}
-			Image initialImage = GetImage();
-			if (initialImage != null)
+			Image image = GetImage();
+			if (image != null)
 			{
 				if (AutoSize)
 				{
 					// Autosize keeps the image's physical size, e.g. 300 px at 300 dpi shown on a
 					// 96 dpi container gives 96 px.
-					double newWidth = initialImage.Width / initialImage.HorizontalResolution * Container.HorizontalResolution;
-					double newHeight = initialImage.Height / initialImage.VerticalResolution * Container.VerticalResolution;
+					double newWidth = image.Width / image.HorizontalResolution * Container.HorizontalResolution;
+					double newHeight = image.Height / image.VerticalResolution * Container.VerticalResolution;
 					Height = checked((int)Math.Round(newHeight));
 					Width = checked((int)Math.Round(newWidth));
 				}
-				g.DrawImage(initialImage, X, Y, Width, Height);
+				g.DrawImage(image, X, Y, Width, Height);
 			}
 			mx.Dispose();
 			g.EndContainer(gContainer);

@@ -22,13 +22,13 @@ namespace Annotations
             AutoSize = false;
         }
 
-        public RectangleGraphic(Point graphicPosition, float Rotation) : this()
+        public RectangleGraphic(Point graphicPosition, float rotation) : this()
         {
             SetPosition(graphicPosition);
-            this.Rotation = Rotation;
+            Rotation = rotation;
         }
 
-        public RectangleGraphic(Point graphicPosition, Size graphicSize, float Rotation) : this(graphicPosition, Rotation)
+        public RectangleGraphic(Point graphicPosition, Size graphicSize, float rotation) : this(graphicPosition, rotation)
         {
             SetSize(graphicSize);
             AutoSize = false;
@@ -45,7 +45,7 @@ namespace Annotations
             {
                 // Rotation turns about the top-left corner rather than the centre, appended after
                 // the existing transform.
-                mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+                mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
                 g.Transform = mx;
             }
             // The rectangle is built from Width and Height as they are; a negative size is passed

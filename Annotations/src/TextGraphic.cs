@@ -31,9 +31,9 @@ namespace Annotations
             Color = textColor;
         }
 
-        public TextGraphic(Point graphicPosition, string text, Font textFont, Color textColor, float Rotation) : this(graphicPosition, text, textFont, textColor)
+        public TextGraphic(Point graphicPosition, string text, Font textFont, Color textColor, float rotation) : this(graphicPosition, text, textFont, textColor)
         {
-            this.Rotation = Rotation;
+            Rotation = rotation;
         }
 
         public Font Font
@@ -78,7 +78,7 @@ namespace Annotations
             Matrix mx = g.Transform;
             if (m_Rotation != 0f)
             {
-                mx.RotateAt(m_Rotation, new PointF((float)X, (float)Y), MatrixOrder.Append);
+                mx.RotateAt(m_Rotation, new PointF(X, Y), MatrixOrder.Append);
                 g.Transform = mx;
             }
             // Autosize measures the text on this Graphics, so Width and Height follow the current
@@ -92,12 +92,12 @@ namespace Annotations
                 Width = checked((int)Math.Round(strSize.Width));
                 Height = checked((int)Math.Round(strSize.Height));
                 using (SolidBrush textBrush = new SolidBrush(m_Color))
-                    g.DrawString(m_Text, m_Font, textBrush, (float)X, (float)Y);
+                    g.DrawString(m_Text, m_Font, textBrush, X, Y);
             }
             else
             {
                 // With a fixed size, the text wraps within the box and is clipped to it.
-                RectangleF drawRectangle = new RectangleF((float)X, (float)Y, (float)Width, (float)Height);
+                RectangleF drawRectangle = new RectangleF(X, Y, Width, Height);
                 using (SolidBrush textBrush = new SolidBrush(m_Color))
                     g.DrawString(m_Text, m_Font, textBrush, drawRectangle);
             }
