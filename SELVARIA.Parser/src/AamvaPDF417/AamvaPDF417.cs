@@ -132,7 +132,7 @@ namespace SELVARIA.AamvaPDF417
             }
         }
 
-        protected AamvaPDF417(int header_length, int aamva_verision)
+        protected AamvaPDF417(int header_length, int aamva_version_number)
         {
             Contract.Requires(header_length > 0, AamvaParserResources.ErrorHeaderSize);
             _failed = new List<string>();
@@ -140,7 +140,7 @@ namespace SELVARIA.AamvaPDF417
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
             this.header_length = header_length;
-            aamva_version_number = aamva_verision;
+            this.aamva_version_number = aamva_version_number;
         }
 
         protected static void Error(int indent, Exception ex)

@@ -11,8 +11,8 @@ namespace SELVARIA.AamvaPDF417
 		/// Initializes a new instance of the <see cref="T:AG.AamvaPDF417.BaseV01" /> class.
 		/// </summary>
 		/// <param name="header_length">Length of the header</param>
-		public BaseV01(int header_length, int aamva_verision)
-			: base(header_length, aamva_verision)
+		public BaseV01(int header_length, int aamva_version_number)
+			: base(header_length, aamva_version_number)
 		{
 			// Both maps are built once per instance, in the constructor, from the 2000 version
 			// resource lists.

@@ -6,8 +6,8 @@ namespace SELVARIA.AamvaPDF417
 {
     class BaseV02 : AamvaPDF417
     {
-        public BaseV02(int header_length, int aamva_verision)
-            : base(header_length, aamva_verision)
+        public BaseV02(int header_length, int aamva_version_number)
+            : base(header_length, aamva_version_number)
         {
             Contract.Requires(header_length > 0);
 

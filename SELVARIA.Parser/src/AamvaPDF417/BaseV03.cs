@@ -15,9 +15,9 @@ namespace SELVARIA.AamvaPDF417
         /// Initializes a new instance of the <see cref="BaseV03" /> class.
         /// </summary>
         /// <param name="header_length">Length of the mandatory header</param>
-        /// <param name="aamva_verision"></param>
-        public BaseV03(int header_length, int aamva_verision)
-            : base(header_length, aamva_verision)
+        /// <param name="aamva_version_number"></param>
+        public BaseV03(int header_length, int aamva_version_number)
+            : base(header_length, aamva_version_number)
         {
             Contract.Requires(header_length > 0);
 

@@ -8,8 +8,8 @@ namespace SELVARIA.AamvaPDF417
     {
         public BaseV04 (
             int header_length,
-            int aamva_verision)
-            : base(header_length, aamva_verision)
+            int aamva_version_number)
+            : base(header_length, aamva_version_number)
         {
 
             Contract.Requires (header_length > 0);

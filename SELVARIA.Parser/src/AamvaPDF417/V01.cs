@@ -110,7 +110,7 @@ namespace SELVARIA.AamvaPDF417
 
 
 		public V01()
-			: base(header_length: 19, aamva_verision: 1)
+			: base(header_length: 19, aamva_version_number: 1)
 		{
 		}
 

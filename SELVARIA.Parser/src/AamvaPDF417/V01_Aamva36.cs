@@ -105,7 +105,7 @@ namespace SELVARIA.AamvaPDF417
 		/// The header is 16 characters long and its one-digit version must be 0.
 		/// </summary>
 		public V01_Aamva36()
-			: base(header_length: 16, aamva_verision: 0)
+			: base(header_length: 16, aamva_version_number: 0)
 		{
 		}
 

@@ -114,7 +114,7 @@ namespace SELVARIA.AamvaPDF417
 		}
 
 		public V04_Generic()
-			: base(header_length: 21, aamva_verision: 4)
+			: base(header_length: 21, aamva_version_number: 4)
 		{
 			// Both element maps are built once per instance from resource text.
 			this.mandatory = this.DataElementMap(AamvaParserResources.Aamva2D04HawaiiMandatoryElements);
