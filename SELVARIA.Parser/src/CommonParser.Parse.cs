@@ -57,35 +57,33 @@ namespace SELVARIA
 
             try
             {
-                List<ParserResult> results = new List<ParserResult>();
                 string normalized_text = NormalizeScan(scanned_text).ToUpper();
                 // Weight is parsed field count, plus 100 if the country code matches the reader's
                 // declared country, plus 50 if the jurisdiction matches. For example 12 fields
                 // with a country match but no jurisdiction match scores 112, beating 60 fields
                 // with no match.
-                var _pr = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) select new { pi = pi, r = pi.Parser.Parse(normalized_text, scanned_text) } into each where each.r != null select new { v = each, countryCode = each.r.IdentityCardPresenter.CountryCode } into countryCode select new { v = countryCode, jc = countryCode.v.r.IdentityCardPresenter.JurisdictionCode } into jc select new { w = jc, weight = jc.v.v.r.ParcedFields.Length + (jc.v.countryCode == jc.v.v.pi.CountryCode ? 100 : 0) + (jc.jc == jc.v.v.pi.JC ? 50 : 0) } into _result
-                            orderby _result.weight descending
-                            select new { idPresenter = _result.w.v.v.r, p = _result.w.v.v.pi.Version, guid = _result.w.v.v.pi.Guid, parserType = _result.w.v.v.pi.ParserType, countryCode = _result.w.v.v.pi.CountryCode, jc = _result.w.v.v.pi.JC }
-                    ).ToArray().FirstOrDefault();
+                var winner = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) let r = pi.Parser.Parse(normalized_text, scanned_text) where r != null let weight = r.ParcedFields.Length + (r.IdentityCardPresenter.CountryCode == pi.CountryCode ? 100 : 0) + (r.IdentityCardPresenter.JurisdictionCode == pi.JC ? 50 : 0)
+                            orderby weight descending
+                            select new { result = r, pi.Version, pi.Guid, pi.ParserType }
+                    ).FirstOrDefault();
 
                 // Stamps the winning reader's version and id on both the result and its presenter
                 // so callers can tell which reader produced it.
-                if (null != _pr)
+                if (null != winner)
                 {
-                    ParserResult _ret = _pr.idPresenter;
-                    _ret.IdentityCardPresenter.Specification = _pr.p;
-                    _ret.IdentityCardPresenter.ParserGuid = _pr.guid;
-                    _ret.IdentityCardPresenter.ParserType = _pr.parserType;
-                    _ret.Specification = _pr.p;
-                    _ret.ParserId = _pr.guid;
-                    return _ret;
+                    ParserResult result = winner.result;
+                    result.IdentityCardPresenter.Specification = winner.Version;
+                    result.IdentityCardPresenter.ParserGuid = winner.Guid;
+                    result.IdentityCardPresenter.ParserType = winner.ParserType;
+                    result.Specification = winner.Version;
+                    result.ParserId = winner.Guid;
+                    return result;
                 }
             }
             catch
             {
                 // Any exception from any reader, or from normalization, is swallowed and turns
                 // into a null result.
-                ;
             }
             return null;
         }
@@ -97,28 +95,26 @@ namespace SELVARIA
 
             try
             {
-                List<ParserResult> results = new List<ParserResult>();
                 string normalized_text = NormalizeScan(scanned_text).ToUpper();
                 // Same scoring as Parse; only the winning card's properties are copied out.
-                var res = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) select new { pi = pi, r = pi.Parser.Parse(normalized_text, scanned_text) } into each where each.r != null select new { v = each, countryCode = each.r.IdentityCardPresenter.CountryCode } into countryCode select new { v = countryCode, jc = countryCode.v.r.IdentityCardPresenter.JurisdictionCode } into jc select new { w = jc, weight = jc.v.v.r.ParcedFields.Length + (jc.v.countryCode == jc.v.v.pi.CountryCode ? 100 : 0) + (jc.jc == jc.v.v.pi.JC ? 50 : 0) } into _result
-                            orderby _result.weight descending
-                            select new { idPresenter = _result.w.v.v.r, p = _result.w.v.v.pi.Version, guid = _result.w.v.v.pi.Guid, parserType = _result.w.v.v.pi.ParserType, countryCode = _result.w.v.v.pi.CountryCode, jc = _result.w.v.v.pi.JC }
+                var winner = (from pi in _parsers where ((pi.ParserType & ParserType) > 0) let r = pi.Parser.Parse(normalized_text, scanned_text) where r != null let weight = r.ParcedFields.Length + (r.IdentityCardPresenter.CountryCode == pi.CountryCode ? 100 : 0) + (r.IdentityCardPresenter.JurisdictionCode == pi.JC ? 50 : 0)
+                            orderby weight descending
+                            select new { result = r, pi.Version, pi.Guid, pi.ParserType }
                                 ).FirstOrDefault();
 
-                if (null != res)
+                if (null != winner)
                 {
-                    ParserResult _ret = res.idPresenter;
-                    _ret.IdentityCardPresenter.Specification = res.p;
-                    _ret.IdentityCardPresenter.ParserGuid = res.guid;
-                    _ret.IdentityCardPresenter.ParserType = res.parserType;
-                    _ret.Specification = res.p;
-                    _ret.ParserId = res.guid;
-                    return SmartCopy.CopyProperties<AamvaCard>(_ret.IdentityCardPresenter);
+                    ParserResult result = winner.result;
+                    result.IdentityCardPresenter.Specification = winner.Version;
+                    result.IdentityCardPresenter.ParserGuid = winner.Guid;
+                    result.IdentityCardPresenter.ParserType = winner.ParserType;
+                    result.Specification = winner.Version;
+                    result.ParserId = winner.Guid;
+                    return SmartCopy.CopyProperties<AamvaCard>(result.IdentityCardPresenter);
                 }
             }
             catch
             {
-                ;
             }
             return null;
         }

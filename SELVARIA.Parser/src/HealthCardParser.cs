@@ -93,18 +93,18 @@ namespace SELVARIA
                     .Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
                     .Where(it => it.r != null)
                     .OrderByDescending(it => it.r.ParcedFields.Length);
-            var results1 = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
-            var firstParcer = results1.ToArray().FirstOrDefault();
+            var results = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
+            var winner = results.ToArray().FirstOrDefault();
 
-            if (firstParcer != null)
+            if (winner != null)
             {
-                var result = firstParcer.r;
+                var result = winner.r;
                 // The version and GUID come from the winning reader's attribute and are written
                 // onto both the result and its presenter.
-                result.IdentityCardPresenter.Specification = firstParcer.Version;
-                result.IdentityCardPresenter.ParserGuid = firstParcer.Guid;
-                result.Specification = firstParcer.Version;
-                result.ParserId = firstParcer.Guid;
+                result.IdentityCardPresenter.Specification = winner.Version;
+                result.IdentityCardPresenter.ParserGuid = winner.Guid;
+                result.Specification = winner.Version;
+                result.ParserId = winner.Guid;
                 return result;
             }
             // Null means no reader accepted the text.
@@ -123,25 +123,23 @@ namespace SELVARIA
                     .Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
                     .Where(it => it.r != null)
                     .OrderByDescending(it => it.r.ParcedFields.Length);
-            var results1 = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
+            var results = foundParsers.Select(it => new { it.pi.Version, it.pi.Guid, it.r });
 
             // OrderByDescending still makes this call run every reader, just as ToArray does in
             // Parse.
-            var firstParcer = results1.FirstOrDefault();
+            var winner = results.FirstOrDefault();
 
-            if (firstParcer != null)
+            if (winner != null)
             {
-                var result = firstParcer.r;
-                result.IdentityCardPresenter.Specification = firstParcer.Version;
-                result.IdentityCardPresenter.ParserGuid = firstParcer.Guid;
-                result.Specification = firstParcer.Version;
-                result.ParserId = firstParcer.Guid;
+                var result = winner.r;
+                result.IdentityCardPresenter.Specification = winner.Version;
+                result.IdentityCardPresenter.ParserGuid = winner.Guid;
+                result.Specification = winner.Version;
+                result.ParserId = winner.Guid;
 
                 // The result has the same fields as Parse, copied into the serialisable card
                 // record.
-                var target = SmartCopy.CopyProperties<AamvaCard>(result.IdentityCardPresenter);
-
-                return target;
+                return SmartCopy.CopyProperties<AamvaCard>(result.IdentityCardPresenter);
             }
             return null;
         }
@@ -153,14 +151,14 @@ namespace SELVARIA
         static string NormalizeScan(string original)
         {
             string correctHeader = "@\n" + "\x1E" + "\r";
-            string[] belkin = new[] { "@\r\n" + "\x1E" + "\r" + "\n", "@\n" + " " + "\n", "@\n" + "\n", "@\n" + "\r" };
+            string[] corruptedHeaders = new[] { "@\r\n" + "\x1E" + "\r" + "\n", "@\n" + " " + "\n", "@\n" + "\n", "@\n" + "\r" };
             // Literal backslash-n and backslash-r sequences become real control characters before
             // the header variants are matched.
             string str = original
                 .Replace(@"\n", "\n")
                 .Replace(@"\r", "\r")
                 .Trim(' ', '\r', '\n');
-            str = belkin.Aggregate(str, (current, corruptedHeader) => current.Replace(corruptedHeader, correctHeader));
+            str = corruptedHeaders.Aggregate(str, (current, corruptedHeader) => current.Replace(corruptedHeader, correctHeader));
             // CRLF is collapsed last, which can shorten a fixed header built with "\r". Changing
             // this order moves every header offset.
             return str.Replace("\r\n", "\n");

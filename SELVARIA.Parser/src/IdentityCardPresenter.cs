@@ -29,7 +29,7 @@ namespace SELVARIA {
         /// consumed with the suffix.
         /// </summary>
         private const string suffixPattern = @"([\$\s@,])(?<suffix>JR|SR|JR\.|SR\.|II|III|IV|MD|PHD|PH\.D|M\.D\.|4TH|2ND|3RD|1ST|4TH|IV|5TH|6TH|7TH|VII|8TH|VIII|9TH)([\$\s@,]|$)";
-        private static readonly Dictionary<string, string> _dlinn;
+        private static readonly Dictionary<string, string> _iinIssuer;
         private static readonly Dictionary<string, string> _jciin;
         private static readonly Dictionary<string, string> _iinjc;
         private static readonly Dictionary<string, Schema> _schemas;
@@ -78,7 +78,7 @@ namespace SELVARIA {
 
             _schemas = LoadSchemaClasses();
 
-            _dlinn = new Dictionary<string, string>();
+            _iinIssuer = new Dictionary<string, string>();
             _jciin = new Dictionary<string, string>();
             _iinjc = new Dictionary<string, string>();
 
@@ -90,7 +90,7 @@ namespace SELVARIA {
                     var parts = line.Split(new[] { '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                     // Each IIN and each jurisdiction code must be unique in the resource, or Add
                     // throws during type initialization.
-                    _dlinn.Add(parts[0], parts[2]);
+                    _iinIssuer.Add(parts[0], parts[2]);
                     _jciin.Add(parts[1], parts[0]);
                     _iinjc.Add(parts[0], parts[1]);
                 }
@@ -430,7 +430,7 @@ namespace SELVARIA {
                 string by;
                 // The issuer name comes from the IIN table; an IIN not in the table gives an empty
                 // string.
-                if (_dlinn.TryGetValue(IIN, out by))
+                if (_iinIssuer.TryGetValue(IIN, out by))
                     return by ?? string.Empty;
 
                 return string.Empty;
@@ -478,10 +478,10 @@ namespace SELVARIA {
 
                 if (String.IsNullOrEmpty(country)) {
 
-                    var isso = GetAnyValue("CountryCode");
+                    var isoCode = GetAnyValue("CountryCode");
 
-                    if (!String.IsNullOrEmpty(isso))
-                        return ISO3166Alpha3Converter.ToCountry(isso);
+                    if (!String.IsNullOrEmpty(isoCode))
+                        return ISO3166Alpha3Converter.ToCountry(isoCode);
 
                     return SELVARIA.AnsiD20.JC.GetCountry(JurisdictionCode);
                 }
@@ -600,7 +600,7 @@ namespace SELVARIA {
 
                 // A missing IIN, or one not in the table, is replaced by the IIN mapped from the
                 // jurisdiction code; failing that, the raw IIN is returned.
-                if (String.IsNullOrEmpty(iin) || !_dlinn.ContainsKey(iin)) {
+                if (String.IsNullOrEmpty(iin) || !_iinIssuer.ContainsKey(iin)) {
                     var jc = GetJC();
                     if (!string.IsNullOrEmpty(jc))
                         _jciin.TryGetValue(jc, out iin);

@@ -28,8 +28,7 @@ namespace SELVARIA
         public static int GetRevision ()
         {
             var type = typeof (CommonParser);
-            var version = type.Assembly.GetName ().Version.Revision;
-            return version;
+            return type.Assembly.GetName ().Version.Revision;
         }
     }
 }

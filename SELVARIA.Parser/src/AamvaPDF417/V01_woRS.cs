@@ -43,16 +43,11 @@ namespace SELVARIA.AamvaPDF417
                 ParseFields(optional, false);
                 --System.Diagnostics.Debug.IndentLevel;
 
-                var i = new IdentityCardPresenter( _fields);
-                var va = _fields.Keys.ToArray();
-                string[] parced = new string[va.Length];
-                for (int j = 0; j < va.Length; ++j)
-                    parced[j] = va[j];
-                string[] found = _failed.ToArray();
+                var presenter = new IdentityCardPresenter( _fields);
 
-                return new ParserResult(i,
-                    parced,
-                    found);
+                return new ParserResult(presenter,
+                    _fields.Keys.ToArray(),
+                    _failed.ToArray());
             }
             catch (ParserException ex)
             {

@@ -322,7 +322,7 @@ namespace SELVARIA.HealthCard
                 var value = ( match.Groups[1].Value + match.Groups[2].Value ).Trim();
                 if (!string.IsNullOrEmpty(value))
                 {
-                    _fields.Add("LicenseNumber", value);
+                    _fields.Add(AamvaFields.LicenseNumber, value);
                     return;
                 }
             }

@@ -8,11 +8,11 @@ namespace SELVARIA.MRZ
 		private readonly string _version;
 
 		/// <summary>
-		/// The positional string is shown as Version.
+		/// The version label is shown as Version.
 		/// </summary>
-		public MrzParserAttribute(string positionalString)
+		public MrzParserAttribute(string version)
 		{
-			_version = positionalString;
+			_version = version;
 		}
 
 		public string Version { get { return _version; } }

@@ -344,7 +344,7 @@ namespace SELVARIA.MagneticStripe
                     var license = (match.Groups[1].Value + match.Groups[2].Value).Trim();
                     if (!string.IsNullOrEmpty(license))
                     {
-                        _fields.Add("LicenseNumber", license);
+                        _fields.Add(AamvaFields.LicenseNumber, license);
                         return;
                     }
                 }

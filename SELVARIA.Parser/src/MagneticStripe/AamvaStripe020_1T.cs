@@ -72,10 +72,10 @@ namespace SELVARIA.MagneticStripe
             {
                 // The overflow digits come first, then the main digits, to form the full licence
                 // number.
-                var hack1 = (match_track_2.Groups[2].Value + match_track_2.Groups[1].Value).Trim();
-                if (!String.IsNullOrEmpty(hack1))
+                var licenseNumber = (match_track_2.Groups[2].Value + match_track_2.Groups[1].Value).Trim();
+                if (!String.IsNullOrEmpty(licenseNumber))
                 {
-                    _fields.Add(AamvaFields.LicenseNumber, hack1);
+                    _fields.Add(AamvaFields.LicenseNumber, licenseNumber);
                     return;
                 }
             }

@@ -334,7 +334,7 @@ namespace SELVARIA.MagneticStripe
                 var license = match.Groups[1].Value.Trim();
                 if (!string.IsNullOrEmpty(license))
                 {
-                    _fields.Add("LicenseNumber", license);
+                    _fields.Add(AamvaFields.LicenseNumber, license);
                     return;
                 }
             }
