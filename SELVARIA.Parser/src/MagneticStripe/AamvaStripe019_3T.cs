@@ -152,8 +152,8 @@ namespace SELVARIA.MagneticStripe
           return;
         }
         // Adds the current century, e.g. "27" in 2025 gives "2027".
-        var fn = DateTime.Now.Year / 100;
-        yyyy = fn.ToString(CultureInfo.InvariantCulture) + yyyy;
+        var century = DateTime.Now.Year / 100;
+        yyyy = century.ToString(CultureInfo.InvariantCulture) + yyyy;
         switch (mm)
         {
           // Month 77 means the licence does not expire and is stored as DateTime.MaxValue.
