@@ -28,7 +28,7 @@ namespace SELVARIA.MainWorkItemBase
                     reader.Dispose();
                     reader = null;
                 }
-                return reader as CardReaderBase;
+                return reader;
             }
             catch (Exception ex)
             {
