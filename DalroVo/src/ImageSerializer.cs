@@ -13,16 +13,9 @@ namespace SELVARIA.DalroVo
 			}
 			using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
 			{
-				try
-				{
-					// Encoded as JPEG whatever the source format was.
-					image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-				}
-				catch (System.Runtime.InteropServices.ExternalException)
-				{
-					// An image that cannot be encoded is not stored as an empty one.
-					throw;
-				}
+				// Encoded as JPEG whatever the source format was; an image that cannot be encoded
+				// throws rather than being stored as an empty one.
+				image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
 
 				// MemoryStream.ToArray still works after Close.
 				ms.Close();

@@ -60,12 +60,11 @@ namespace SELVARIA.DalroVo.Reporting.UniqueVisitors
 			{
 				var groups = GroupRepository.Load();
 				// The range is half-open. From 1 March to 2 March covers 1 March only.
-				var result = Log.All()
+				return Log.All()
 					.Where(row => row.Time >= DateFrom && row.Time < DateTo)
 					.ToExtraRows(groups)
 					.OrderBy(x => x.FullName)
 					.ToArray();
-				return result;
 			}
 		}
 
